@@ -1,0 +1,76 @@
+using CommandSystem;
+using Exiled.API.Features;
+using System;
+using UnityEngine;
+
+namespace IXLABEX
+{
+    [CommandHandler(typeof(ClientCommandHandler))]
+    public class 创建035 : ICommand
+    {
+        public string Command
+        {
+            get
+            {
+                return "scp35";
+            }
+        }
+
+        public string Description
+        {
+            get
+            {
+                return "创建SCP035";
+            }
+        }
+
+        public string[] Aliases => Array.Empty<string>();
+        public bool Execute(ArraySegment<string> arguments, ICommandSender sender, out string response)
+        {
+            bool result;
+            bool flag = !UserRecord.ELVALINPlugin.Config.IsScp035;
+            if (flag)
+            {
+                response = "命令已经关闭，或者服务器未启动!";
+                result = false;
+            }
+            else
+            {
+
+                Player player4 = Player.Get(((CommandSender)sender).SenderId);
+                response = string.Format("成为SCP035!", new object[0]);
+                bool flag6 = !UserRecord.ELVALINPlugin.CheckAdmin(player4.UserId, ref response);
+                if (flag6)
+                {
+                    result = false;
+                }
+                else
+                {
+                    bool flag7 = arguments.Count >= 2;
+                    if (flag7)
+                    {
+                        int num2 = int.Parse(arguments.Array[1]);
+                        string item = arguments.Array[2];
+                        foreach (GameObject gameObject in PlayerManager.players)
+                        {
+                            bool flag8 = gameObject == null;
+                            if (!flag8)
+                            {
+                                Player player = Player.Get(gameObject);
+                                bool flag9 = player.Id == num2;
+                                if (flag9)
+                                {
+                                    Scp035.Instance.CreateScp035(player);
+                                    response = string.Format("已变为SCP035！", new object[0]);
+                                    return true;
+                                }
+                            }
+                        }
+                    }
+                    result = false;
+                }
+            }
+            return result;
+        }
+    }
+}
