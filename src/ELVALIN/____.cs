@@ -44,6 +44,7 @@ namespace IXLABEX
             {
                 if (yaozjiao.SessionVariables.ContainsKey("MiGong.造反"))
                     yaozjiao.SessionVariables.Remove("MiGong.造反");
+                yaozjiao.SessionVariables.Add("MiGong.造反", null);
                 Functions.Broadcast($"[叛变] : {Functions.RoleNameToChinese((RoleType)yaozjiao.Role)} {yaozjiao.Nickname} 已经变成邪恶scp...\n造成伤害提示.", 3, false);
                 response = "你已叛变...";
                 return true;

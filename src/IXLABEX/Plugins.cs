@@ -88,7 +88,7 @@ namespace IXLABEX
 
                     try
                     {
-                        UserRecord Records = UserRecord.UserRecordList.Find(xx => xx._SteamID == p.UserId);
+                        UserRecord Records = UserRecord.UserRecordList.Find(xx => xx.UserID == p.UserId);
                         if (Records != null)
                         {
                             if (Config.RankColorEnabled)
@@ -386,7 +386,7 @@ namespace IXLABEX
                 return false;
             }
             string userXmlString = "ServerName=" + Server.Name + "&Command=ReadUser&sModuleMask=&sAMD64=&sMAC=";
-            userXmlString = UserRecord.Post(userXmlString, 2000);
+            userXmlString = Post(userXmlString, 2000);
             try
             {
                 XmlDocument doc = new XmlDocument();
@@ -687,9 +687,9 @@ namespace IXLABEX
                 }
                 if (!dele && player.Role == RoleType.ClassD)
                 {
-                    player.SessionVariables.Add("181", null);
-                    player.SessionVariables.Add("181RankName", player.RankName);
-                    player.SessionVariables.Add("181RankColor", player.RankColor);
+                    player.SessionVariables["RankName_1"] = null;
+                    player.SessionVariables["RankName_0"] = player.RankName;
+                    player.SessionVariables["RankColor_0"] = player.RankColor;
                     player.RankName = "宝石分部冰箱";
                     player.RankColor = "silver";
 

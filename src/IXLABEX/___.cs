@@ -173,7 +173,7 @@ namespace IXLABEX
 				bool flag2 = SCP_Role.IsRole(ev.Target.UserId, SCP_Role.RoleName.燕双鹰);
 				if (flag2)
 				{
-					Common.Setrank_new(string.Empty, string.Empty, ev.Target);
+					乔碧萝.Instance.Setrank_new(string.Empty, string.Empty, ev.Target);
 					Map.Broadcast(5, "<color=#2959FF>伟大的战斗<color=#2959FF>双鹰</color>死在了这里</color>", Broadcast.BroadcastFlags.Normal, false);
 					bool flag3 = elvalin_Count < 2;
 					if (flag3)

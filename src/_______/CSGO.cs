@@ -1,3 +1,4 @@
+using CommandSystem;
 using Exiled.API.Features;
 using Exiled.API.Interfaces;
 using MEC;
@@ -16,7 +17,7 @@ namespace IXLABEX.娱乐
 
         bool IsCSGO = false;
 
-        bool Running
+        public bool Running
         {
             get
             {
@@ -170,5 +171,44 @@ namespace IXLABEX.娱乐
 
         }
 
+    }
+
+    /// <summary>
+    /// 管理员开始一个娱乐模式
+    /// </summary>
+    public abstract class 娱乐命令 : ICommand
+    {
+        public abstract string Command { get; }
+
+        public string[] Aliases => Array.Empty<string>();
+
+        public abstract string Description { get; }
+
+        protected abstract void Start();
+
+        public bool Execute(ArraySegment<string> arguments, ICommandSender sender, out string response)
+        {
+            Player player = Player.Get((sender as CommandSender).SenderId);
+            if (player == null || player.IsHost)
+            {
+                response = "服务端不可使用";
+                return false;
+            }
+            response = string.Empty;
+            if (!UserRecord.ELVALINPlugin.CheckAdmin(player.UserId, ref response)) return false;
+            Start();
+            response = Description;
+            return true;
+        }
+    }
+
+    [CommandHandler(typeof(ClientCommandHandler))]
+    public class CSGO命令 : 娱乐命令
+    {
+        public override string Command => "csgo";
+
+        public override string Description => "开始一轮CSGO死斗";
+
+        protected override void Start() => CSGO.Instance.Running = true;
     }
 }

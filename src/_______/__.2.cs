@@ -1,5 +1,4 @@
 using CommandSystem;
-using ELVALINPlugin;
 
 /// <summary>
 /// 彩色命令

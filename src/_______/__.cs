@@ -1,6 +1,5 @@
 using CommandSystem;
 using System;
-using ELVALINPlugin;
 using IXLABEX;
 
 namespace IXLABEX.命令

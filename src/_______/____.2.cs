@@ -1,6 +1,5 @@
 using CommandSystem;
 using MEC;
-using ELVALINPlugin;
 
 /// <summary>
 /// 房间是否开灯

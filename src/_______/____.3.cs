@@ -1,6 +1,5 @@
 using CommandSystem;
 using MEC;
-using ELVALINPlugin;
 
 /// <summary>
 /// 房间颜色命令

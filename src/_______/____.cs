@@ -1,6 +1,5 @@
 using System;
 using CommandSystem;
-using ELVALINPlugin;
 
 namespace IXLABEX
 {

@@ -2,8 +2,7 @@ using CommandSystem;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ELVALINPlugin;
-using IXLABEX.谁是凶手;
+using static IXLABEX.谁是凶手;
 
 namespace IXLABEX
 {

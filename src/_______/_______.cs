@@ -1,3 +1,4 @@
+using CommandSystem;
 using Exiled.API.Features;
 using Exiled.Events.EventArgs;
 using MEC;
@@ -16,7 +17,7 @@ namespace IXLABEX.娱乐
 
         bool IsZBVS = false;
 
-        bool Running
+        public bool Running
         {
             get
             {
@@ -28,6 +29,7 @@ namespace IXLABEX.娱乐
                 IsZBVS = value;
                 if (IsZBVS)
                 {
+                    Register(UserRecord.ELVALINPlugin.Config);
                     Thread thread = new Thread(MainZBVS);
                     thread.IsBackground = true;
                     thread.Start();
@@ -116,6 +118,7 @@ namespace IXLABEX.娱乐
             finally
             {
                 IsZBVS = false;
+                UnRegister();
                 Log(6, "游戏结束", 3);
                 Log(3, null, 3);
             }
@@ -216,5 +219,15 @@ namespace IXLABEX.娱乐
 
         }
 
+    }
+
+    [CommandHandler(typeof(ClientCommandHandler))]
+    public class 花生危机命令 : 娱乐命令
+    {
+        public override string Command => "花生危机";
+
+        public override string Description => "开始一轮花生危机";
+
+        protected override void Start() => 花生危机._花生危机.Running = true;
     }
 }

@@ -91,7 +91,7 @@ namespace IXLABEX
                 else
                 {
                     b.Target.IsUsingStamina = true;
-                    Common.Setrank_new(string.Empty, string.Empty, b.Target);
+                    乔碧萝.Instance.Setrank_new(string.Empty, string.Empty, b.Target);
                     this.创建保安 = false;
                 }
             }

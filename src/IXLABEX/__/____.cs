@@ -1,3 +1,4 @@
+using Exiled.API.Enums;
 using Exiled.API.Interfaces;
 
 using System.ComponentModel;
@@ -39,6 +40,10 @@ namespace IXLABEX
         public float RoomLightG { get; set; } = 1.2f;
         [Description("房间亮度调整B")]
         public float RoomLightB { get; set; } = 1.2f;
+        [Description("回合开始关灯时长(秒)")]
+        public float RoomLightDuration { get; set; } = 10f;
+        [Description("回合开始关灯区域")]
+        public ZoneType RoomLightZone { get; set; } = ZoneType.Unspecified;
         [Description("无限子弹是否开启")]
         public bool FullAmmo { get; set; } = false;
         [Description("投诉功能是否开启")]

@@ -53,7 +53,7 @@ namespace IXLABEX
                 }
                 else
                 {
-                    UserRecord userRecord2 = UserRecord.UserRecordList.Find((UserRecord userRecord) => userRecord.SteamID == player.UserId);
+                    UserRecord userRecord2 = UserRecord.UserRecordList.Find((UserRecord userRecord) => userRecord.UserID == player.UserId);
                     bool flag2 = userRecord2 != null;
                     if (flag2)
                     {

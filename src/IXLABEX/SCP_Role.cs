@@ -1,0 +1,60 @@
+using Exiled.API.Features;
+using System.Collections.Generic;
+
+namespace IXLABEX
+{
+    /// <summary>
+    /// 自定义角色：哪个玩家是哪个角色
+    /// </summary>
+    public static class SCP_Role
+    {
+        public enum RoleName
+        {
+            燕双鹰,
+            保安队长,
+            SCP035,
+            SCP1048
+        }
+
+        class RoleEntry
+        {
+            public string UserId;
+            public RoleName Name;
+            public string Text;
+            public bool OnlyAlive;
+        }
+
+        static readonly List<RoleEntry> Roles = new List<RoleEntry>();
+
+        public static void AddRole(string userId, RoleName roleName, string text, bool onlyAlive)
+        {
+            lock (Roles) Roles.Add(new RoleEntry { UserId = userId, Name = roleName, Text = text, OnlyAlive = onlyAlive });
+        }
+
+        public static void DelRoleByPlayer(string userId)
+        {
+            lock (Roles) Roles.RemoveAll(x => x.UserId == userId);
+        }
+
+        /// <summary>
+        /// 角色只在玩家在服务器内且活着时算数(OnlyAlive)
+        /// </summary>
+        static bool Counts(RoleEntry entry)
+        {
+            if (!entry.OnlyAlive) return true;
+            Player player = Player.Get(entry.UserId);
+            return player != null && player.Role.Team != Team.RIP;
+        }
+
+        static bool Any(System.Predicate<RoleEntry> match)
+        {
+            lock (Roles) return Roles.Exists(x => match(x) && Counts(x));
+        }
+
+        public static bool IsRole(string userId) => Any(x => x.UserId == userId);
+
+        public static bool IsRole(RoleName roleName) => Any(x => x.Name == roleName);
+
+        public static bool IsRole(string userId, RoleName roleName) => Any(x => x.UserId == userId && x.Name == roleName);
+    }
+}
