@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -17,7 +18,12 @@ namespace IXLABEX.Tests
     {
         private static int count;
 
-        static TestHost() => new Plugins().OnRegisteringCommands();
+        static TestHost()
+        {
+            File.Delete(UserRecord.FileName);
+            UserRecord.UserRecordList = UserRecord.Load();
+            new Plugins().OnRegisteringCommands();
+        }
 
         // A fresh game behind the licence check: no subscribers, no players, no round; the plug-in as UserRecord knows it.
         public static Plugins Reset(Action<ELVALIN_Config> configure = null)
