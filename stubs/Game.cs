@@ -27,7 +27,13 @@ public enum ItemType
 
 public static class PlayerManager
 {
-    public static List<GameObject> players = new List<GameObject>();
+    public static PlayerList players = new PlayerList();
+
+    // Walked from a copy: the plug-in's own threads walk it while players come and go (Player.Join/Leave lock it).
+    public class PlayerList : List<GameObject>
+    {
+        public new IEnumerator<GameObject> GetEnumerator() { lock (this) return this.ToList().GetEnumerator(); }
+    }
 }
 
 public class Broadcast

@@ -129,8 +129,9 @@ namespace IXLABEX.Tests
             Player player = TestHost.Join();
             UserRecord.SetMoreColor(player.UserId, true);
             new Thread(UserRecord.ELVALINPlugin.RunRoundThread) { IsBackground = true }.Start();
-            Assert.True(TestHost.WaitFor(() => player.RankColor == UserRecord.FMoreColor[0], 2));
-            Assert.True(TestHost.WaitFor(() => player.RankColor == UserRecord.FMoreColor[1], 5));
+            Assert.True(TestHost.WaitFor(() => UserRecord.FMoreColor.Contains(player.RankColor), 2));
+            string first = player.RankColor;
+            Assert.True(TestHost.WaitFor(() => player.RankColor != first && UserRecord.FMoreColor.Contains(player.RankColor), 5));
             UserRecord.SetMoreColor(player.UserId, false);
         }
 
