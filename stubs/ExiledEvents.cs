@@ -67,17 +67,14 @@ namespace Exiled.Events.EventArgs
         public ProcessingHotkeyEventArgs(Player player, HotkeyButton hotkey) : base(player) { Hotkey = hotkey; }
     }
 
-    public class ReloadingWeaponEventArgs : PlayerArgs
+    public abstract class FirearmArgs : PlayerArgs
     {
         public Firearm Firearm { get; }
-        public ReloadingWeaponEventArgs(Player player, Firearm firearm) : base(player) { Firearm = firearm; }
+        protected FirearmArgs(Player player, Firearm firearm) : base(player) { Firearm = firearm; }
     }
 
-    public class DryfiringWeaponEventArgs : PlayerArgs
-    {
-        public Firearm Firearm { get; }
-        public DryfiringWeaponEventArgs(Player player, Firearm firearm) : base(player) { Firearm = firearm; }
-    }
+    public class ReloadingWeaponEventArgs : FirearmArgs { public ReloadingWeaponEventArgs(Player player, Firearm firearm) : base(player, firearm) { } }
+    public class DryfiringWeaponEventArgs : FirearmArgs { public DryfiringWeaponEventArgs(Player player, Firearm firearm) : base(player, firearm) { } }
 
     public class PickingUpItemEventArgs : PlayerArgs
     {
