@@ -13,7 +13,7 @@ namespace IXLABEX.Tests
     {
         private static UserRecord Record(Player player) => UserRecord.UserRecordList.Find(r => r.UserID == player.UserId);
 
-        private static EventHandlers Handlers(Plugins plugin)
+        private static void Handlers(Plugins plugin)
         {
             var handlers = new EventHandlers(plugin);
             PlayerEvents.Verified += handlers.PlayerVerified;
@@ -21,7 +21,6 @@ namespace IXLABEX.Tests
             PlayerEvents.Escaping += handlers.PlayerEscaping;
             PlayerEvents.Destroying += handlers.PlayerDestroying;
             ServerEvents.RoundEnded += handlers.OnRoundEnd;
-            return handlers;
         }
 
         [Fact]
