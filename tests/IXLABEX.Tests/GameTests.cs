@@ -15,13 +15,6 @@ namespace IXLABEX.Tests
 {
     public class GameTests
     {
-        private static float Hurt(Player attacker, Player target, float amount, DamageType type = DamageType.Firearm)
-        {
-            var ev = new HurtingEventArgs(attacker, target, amount, type);
-            PlayerEvents.OnHurting(ev);
-            return ev.Amount;
-        }
-
         // 乔碧萝 is picked at round start among more than 10 players, and a lethal hit makes her SCP-939-89.
         private static (Player qbl, Player[] others) MakeQbl()
         {
@@ -31,7 +24,7 @@ namespace IXLABEX.Tests
             Round.Start();
             Player qbl = players.Single(p => p == 乔碧萝.Instance.QblPlayer);
             Player[] others = players.Where(p => p != qbl).ToArray();
-            Assert.Equal(0f, Hurt(others[0], qbl, 150f));
+            Assert.Equal(0f, TestHost.Hurt(others[0], qbl, 150f));
             return (qbl, others);
         }
 
@@ -42,9 +35,9 @@ namespace IXLABEX.Tests
             Assert.Equal(RoleType.Scp93989, qbl.Role.Type);
             Assert.Equal(("<color=red>阴间修女</color>", "red"), (qbl.RankName, qbl.RankColor));
             Assert.Contains("成为了乔碧萝", others[0].LastBroadcast());
-            Assert.Equal(0f, Hurt(qbl, others[0], 40f));
-            Assert.Equal(40f, Hurt(qbl, others[0], 40f, DamageType.Tesla));
-            Assert.Equal(40f, Hurt(others[0], others[1], 40f));
+            Assert.Equal(0f, TestHost.Hurt(qbl, others[0], 40f));
+            Assert.Equal(40f, TestHost.Hurt(qbl, others[0], 40f, DamageType.Tesla));
+            Assert.Equal(40f, TestHost.Hurt(others[0], others[1], 40f));
             Assert.True(TestHost.WaitFor(() => Cassie.Messages.Contains(qbl.Nickname + "是乔碧萝,G键为乔碧萝充能 engaged."), 11));
         }
 
@@ -123,7 +116,7 @@ namespace IXLABEX.Tests
             Player player = TestHost.Join();
             PlayerEvents.OnUsingItem(new UsingItemEventArgs(player, player.AddItem(ItemType.SCP207)));
             Assert.Contains("再生剂失效", player.LastHint());
-            Assert.Equal(0f, Hurt(null, player, 10f, DamageType.Scp207));
+            Assert.Equal(0f, TestHost.Hurt(null, player, 10f, DamageType.Scp207));
         }
 
         [Fact]
@@ -171,9 +164,9 @@ namespace IXLABEX.Tests
             PlayerEvents.Spawning += handlers.Spawning;
             PlayerEvents.Hurting += handlers.Hurting;
             Player attacker = TestHost.Join(), player = TestHost.Join();
-            Assert.Equal(0f, Hurt(attacker, player, 30f));
+            Assert.Equal(0f, TestHost.Hurt(attacker, player, 30f));
             player.SessionVariables["无延迟"] = (Environment.TickCount - 6000).ToString();
-            Assert.Equal(30f, Hurt(attacker, player, 30f));
+            Assert.Equal(30f, TestHost.Hurt(attacker, player, 30f));
             Assert.False(player.SessionVariables.ContainsKey("无延迟"));
 
             player.AddItem(ItemType.Medkit);
@@ -216,9 +209,9 @@ namespace IXLABEX.Tests
             Player guard = TestHost.Join(), mate = TestHost.Join(), murderer = TestHost.Join(), outsider = TestHost.Join();
             guard.SessionVariables["谁是凶手"] = mate.SessionVariables["谁是凶手"] = "守卫";
             murderer.SessionVariables["谁是凶手"] = "无间道";
-            Assert.Equal(0f, Hurt(guard, mate, 20f));
-            Assert.Equal(0f, Hurt(outsider, murderer, 20f));
-            Assert.Equal(20f, Hurt(guard, murderer, 20f));
+            Assert.Equal(0f, TestHost.Hurt(guard, mate, 20f));
+            Assert.Equal(0f, TestHost.Hurt(outsider, murderer, 20f));
+            Assert.Equal(20f, TestHost.Hurt(guard, murderer, 20f));
 
             var gun = new Firearm(ItemType.GunAK) { Ammo = 3 };
             PlayerEvents.OnDryfiringWeapon(new DryfiringWeaponEventArgs(guard, gun));

@@ -58,16 +58,10 @@ namespace IXLABEX.Tests
             Assert.True(TestHost.Run(mtf, out response, "反"));
             Assert.Equal("当前叛变:   " + rebel.Nickname, response);
 
-            float Hurt(Player attacker, Player target)
-            {
-                var ev = new HurtingEventArgs(attacker, target, 50f);
-                PlayerEvents.OnHurting(ev);
-                return ev.Amount;
-            }
-            Assert.Equal(1f, Hurt(mtf, rebel));
-            Assert.Equal(1f, Hurt(rebel, mtf));
-            Assert.Equal(50f, Hurt(scp, rebel));
-            Assert.Equal(50f, Hurt(rebel, scp));
+            Assert.Equal(1f, TestHost.Hurt(mtf, rebel, 50f));
+            Assert.Equal(1f, TestHost.Hurt(rebel, mtf, 50f));
+            Assert.Equal(50f, TestHost.Hurt(scp, rebel, 50f));
+            Assert.Equal(50f, TestHost.Hurt(rebel, scp, 50f));
         }
 
         [Fact]

@@ -53,20 +53,14 @@ namespace IXLABEX.Tests
             燕双鹰._燕双鹰.Register(UserRecord.ELVALINPlugin.Config);
             Player eagle = TestHost.Join(), scp = TestHost.Join(RoleType.Scp049), classD = TestHost.Join();
             燕双鹰._燕双鹰.CreateScp2Eagle(eagle);
-            float Hurt(Player attacker, Player target, float amount)
-            {
-                var ev = new HurtingEventArgs(attacker, target, amount);
-                PlayerEvents.OnHurting(ev);
-                return ev.Amount;
-            }
-            Assert.Equal(50f, Hurt(scp, eagle, 120f));
+            Assert.Equal(50f, TestHost.Hurt(scp, eagle, 120f));
             Assert.Equal(90f, scp.Health);
-            Assert.Equal(30f, Hurt(classD, eagle, 100f), 3);
+            Assert.Equal(30f, TestHost.Hurt(classD, eagle, 100f), 3);
             Assert.Equal(98f, classD.Health);
             eagle.CurrentItem = eagle.AddItem(ItemType.GunCOM18);
-            Assert.Contains(Hurt(eagle, classD, 10f), new[] { 35f, 200f });
+            Assert.Contains(TestHost.Hurt(eagle, classD, 10f), new[] { 35f, 200f });
             eagle.CurrentItem = eagle.AddItem(ItemType.GunE11SR);
-            Assert.Equal(15f, Hurt(eagle, classD, 10f));
+            Assert.Equal(15f, TestHost.Hurt(eagle, classD, 10f));
 
             var pickup = new PickingUpItemEventArgs(eagle, new Pickup(ItemType.Medkit));
             PlayerEvents.OnPickingUpItem(pickup);

@@ -4,7 +4,9 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using CommandSystem;
+using Exiled.API.Enums;
 using Exiled.API.Features;
+using Exiled.Events.EventArgs;
 using IXLABEX;
 using RemoteAdmin;
 using Xunit;
@@ -59,6 +61,14 @@ namespace IXLABEX.Tests
         {
             Run(player, out string response, words);
             return response;
+        }
+
+        // The attacker hits the target; what the handlers leave of the damage.
+        public static float Hurt(Player attacker, Player target, float amount, DamageType type = DamageType.Firearm)
+        {
+            var ev = new HurtingEventArgs(attacker, target, amount, type);
+            Exiled.Events.Handlers.Player.OnHurting(ev);
+            return ev.Amount;
         }
 
         public static bool WaitFor(Func<bool> condition, double seconds = 10)
