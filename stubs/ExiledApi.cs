@@ -234,14 +234,14 @@ namespace Exiled.API.Features
         public static Player Get(string id) =>
             List.FirstOrDefault(p => p.UserId == id) ?? List.FirstOrDefault(p => p.Id.ToString() == id) ?? List.FirstOrDefault(p => p.Nickname == id);
 
-        // A player connects: their GameObject joins PlayerManager.players, then Joined and Verified are raised.
+        // A player connects: their GameObject joins PlayerManager.players, then Joined and, if still connected, Verified are raised.
         public static Player Join(string nickname, string userId = null)
         {
             var player = new Player(nickname, userId);
             lock (players) players.Add(player);
             lock (PlayerManager.players) PlayerManager.players.Add(player.GameObject);
             Handlers.Player.OnJoined(new Events.EventArgs.JoinedEventArgs(player));
-            Handlers.Player.OnVerified(new Events.EventArgs.VerifiedEventArgs(player));
+            if (List.Contains(player)) Handlers.Player.OnVerified(new Events.EventArgs.VerifiedEventArgs(player));
             return player;
         }
 

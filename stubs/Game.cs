@@ -44,8 +44,12 @@ public class Broadcast
 public static class BanHandler
 {
     public enum BanType { UserId, IP }
-    public static readonly List<(string Id, BanType Type)> Bans = new List<(string, BanType)>();
-    public static void ProcessBanItem(string id, BanType type) { lock (Bans) Bans.Add((id, type)); }
+    // A ban by IP disconnects the players at that IP.
+    public static void ProcessBanItem(string id, BanType type)
+    {
+        if (type == BanType.IP)
+            foreach (Exiled.API.Features.Player player in Exiled.API.Features.Player.List.Where(p => p.IPAddress == id)) player.Leave();
+    }
 }
 
 public class FlickerableLightController

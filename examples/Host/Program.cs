@@ -16,9 +16,8 @@ if (args.Length > 0)
         var property = typeof(ELVALIN_Config).GetProperty(name);
         property.SetValue(plugin.Config, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(value));
     }
-try { plugin.OnEnabled(); }
+try { plugin.OnEnabled(); plugin.OnRegisteringCommands(); }
 catch (Exception e) { Log.Error($"{plugin.Name} failed to enable: {e.Message}"); }
-plugin.OnRegisteringCommands();
 
 string input;
 while ((input = Console.ReadLine()) != null && input != "quit")

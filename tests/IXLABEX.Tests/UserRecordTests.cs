@@ -112,13 +112,16 @@ namespace IXLABEX.Tests
         }
 
         [Fact]
-        public void WhitelistBansTheIpOfAPlayerWithoutRecord()
+        public void WhitelistDisconnectsAPlayerWithoutRecord()
         {
             Handlers(TestHost.Reset(c => c.WhiteEnabled = true));
             UserRecord.GetUser("known@steam", "", "known", null);
-            Player known = Player.Join("known", "known@steam"), stranger = TestHost.Join();
-            Assert.Contains((stranger.IPAddress, BanHandler.BanType.IP), BanHandler.Bans);
-            Assert.DoesNotContain(BanHandler.Bans, b => b.Id == known.IPAddress);
+            UserRecord.SetRank("known@steam", "白名单");
+            Player known = Player.Join("known", "known@steam"), stranger = Player.Join("stranger");
+            Assert.Equal(("白名单", true), (known.RankName, Player.List.Contains(known)));
+            Assert.DoesNotContain(stranger, Player.List);
+            Assert.Null(Record(stranger));
+            Assert.DoesNotContain(stranger.UserId, File.ReadAllText(UserRecord.FileName));
         }
 
         [Fact]
