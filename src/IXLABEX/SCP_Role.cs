@@ -29,7 +29,16 @@ namespace IXLABEX
         public static void AddRole(string userId, RoleName roleName, string text, bool onlyAlive)
         {
             lock (Roles) Roles.Add(new RoleEntry { UserId = userId, Name = roleName, Text = text, OnlyAlive = onlyAlive });
+            // 玩家死亡或离开时角色结束，复活不会带回：排在各角色自己的死亡事件之后
+            Exiled.Events.Handlers.Player.Died -= Died;
+            Exiled.Events.Handlers.Player.Died += Died;
+            Exiled.Events.Handlers.Player.Destroying -= Left;
+            Exiled.Events.Handlers.Player.Destroying += Left;
         }
+
+        static void Died(Exiled.Events.EventArgs.DiedEventArgs ev) => DelRoleByPlayer(ev.Target.UserId);
+
+        static void Left(Exiled.Events.EventArgs.DestroyingEventArgs ev) => DelRoleByPlayer(ev.Player.UserId);
 
         public static void DelRoleByPlayer(string userId)
         {

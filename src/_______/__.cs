@@ -29,6 +29,12 @@ namespace IXLABEX.命令
                 return false;
             }
 
+            if (!UserRecord.ELVALINPlugin.Config.Complain)
+            {
+                response = "投诉功能未开启!";
+                return false;
+            }
+
             //如果提供了玩家id进行操作
             if (arguments.Count >= 2)
             {

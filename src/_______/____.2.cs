@@ -53,6 +53,7 @@ namespace IXLABEX
                 }
                 else 
                 {
+                    player.CurrentRoom.LightsOn = true;
                     //延时设置房间颜色 - 等待人物进入房间再执行
                     Timing.CallDelayed(5, () => { player.CurrentRoom.FlickerableLightController.OverrideLightsColor(player.CurrentRoom.Color, light, 0.1f); });
 

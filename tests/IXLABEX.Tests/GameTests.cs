@@ -82,10 +82,13 @@ namespace IXLABEX.Tests
         {
             TestHost.Reset();
             Player player = TestHost.Join(), other = TestHost.Join();
+            Assert.False(TestHost.Run(player, out string response, "投诉", other.Id.ToString(), "挂机"));
+            Assert.Equal("投诉功能未开启!", response);
+            UserRecord.ELVALINPlugin.Config.Complain = true;
             Assert.True(TestHost.Run(player, out _, "投诉", other.Id.ToString(), "挂机"));
             Assert.Equal("挂机", other.RankName);
             Assert.Equal($"玩家 {other.Nickname} 的称号被设置为挂机", player.LastBroadcast());
-            Assert.False(TestHost.Run(player, out string response, "tusu"));
+            Assert.False(TestHost.Run(player, out response, "tusu"));
             Assert.Contains($"ID: {other.Id} 称号: {other.Nickname}", response);
         }
 
@@ -99,6 +102,7 @@ namespace IXLABEX.Tests
             Assert.True(TestHost.Run(admin, out _, "Room", "-1"));
             Assert.False(room.LightsOn);
             Assert.True(TestHost.Run(admin, out _, "fjlight", "0.5"));
+            Assert.True(room.LightsOn);
             Assert.True(TestHost.Run(admin, out _, "Color", "0", "1", "1"));
             Assert.True(TestHost.WaitFor(() => room.FlickerableLightController.LightIntensity != 1f, 7));
             Assert.True(TestHost.WaitFor(() => room.Color.Equals(new Color(1f, 0f, 0f)), 2));

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using Exiled.API.Features;
 using Exiled.API.Features.Items;
 using Exiled.Events.EventArgs;
@@ -73,6 +75,8 @@ namespace IXLABEX.Tests
             Assert.True(TestHost.Run(players[0], out _, "say", "hi<b>"));
             Assert.All(players, p => Assert.Contains("hi＜b＞", p.LastHint()));
             Assert.True(TestHost.WaitFor(() => players.All(p => p.LastHint() == string.Empty), 7));
+            Assert.True(TestHost.Run(players[1], out _, "say", "again"));
+            Assert.StartsWith("·", players[0].LastHint());
         }
 
         [Fact]
@@ -86,6 +90,7 @@ namespace IXLABEX.Tests
             Assert.True(TestHost.Run(guard, out _, "guess"));
             var entry = new ELVALIN();
             ELVALIN.YZHplugin.ELVALIN_List.Add(entry);
+            bool friendlyFire = Server.FriendlyFire;
             Round.Start();
             Assert.True(TestHost.WaitFor(() => guard.SessionVariables.ContainsKey("谁是凶手"), 4));
             Assert.Equal(("守卫", RoleType.ClassD), ((string)guard.SessionVariables["谁是凶手"], guard.Role.Type));
@@ -95,8 +100,11 @@ namespace IXLABEX.Tests
             guard.Kill("test");
             Assert.True(TestHost.WaitFor(() => !谁是凶手._谁是凶手.Runing, 6));
             Assert.Contains(mtf.Broadcasts, b => b.StartsWith("ClassD阵营全部死亡"));
-            Assert.Contains(mtf.Nickname, mtf.LastBroadcast());
-            Assert.EndsWith("胜利 :*_*:恭喜胜利玩家赢得金钱.", mtf.LastBroadcast());
+            Assert.Equal(string.Join(" , ", classD.Prepend(scientist).Select(p => p.Nickname)) + "胜利 :*_*:恭喜胜利玩家赢得金钱.", mtf.LastBroadcast());
+            Assert.Equal((friendlyFire, false), (Server.FriendlyFire, Round.IsLocked));
+            Assert.All(Player.List, p => Assert.False(p.SessionVariables.ContainsKey("谁是凶手")));
+            var spawning = (Delegate)typeof(PlayerEvents).GetField("Spawning", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Assert.DoesNotContain(spawning?.GetInvocationList() ?? new Delegate[0], d => d.Method.Name == "OnPlayerSpawning");
             Assert.True(TestHost.WaitFor(() => !ELVALIN.YZHplugin.ELVALIN_List.Contains(entry), 10));
         }
 

@@ -40,7 +40,9 @@ namespace IXLABEX.Tests
             Player first = Assert.Single(Wave(SpawnableTeamType.NineTailedFox));
             Assert.Same(first, Assert.Single(Wave(SpawnableTeamType.NineTailedFox)));
             first.Kill("test");
+            first.SetRole(RoleType.ChaosRifleman);
             Player second = Assert.Single(Wave(SpawnableTeamType.NineTailedFox));
+            Assert.Equal(RoleType.NtfCaptain, second.Role.Type);
             second.Kill("test");
             Assert.Empty(Wave(SpawnableTeamType.NineTailedFox));
             燕双鹰._燕双鹰.UnRegister();

@@ -41,10 +41,11 @@ namespace IXLABEX
             {
                 List<Player> WSJ = new List<Player>();
                 foreach (Player p in Player.List)
-                    if (!QJZW.Contains(p) && !ZB.Contains(p))
+                    if (QJZW.Contains(p) || ZB.Contains(p))
                         WSJ.Add(p);
                 Map.Broadcast(5, $"{string.Join(" , ", WSJ.Select(x => x.Nickname))}胜利 :*_*:恭喜胜利玩家赢得金钱.");
-                Runing = false;
+                Round.IsLocked = false;
+                RoundEnded(null);
                 Timing.CallDelayed(8, () =>
                 {
                     foreach (ELVALIN a in new List<ELVALIN>(ELVALIN.YZHplugin.ELVALIN_List))
@@ -103,7 +104,8 @@ namespace IXLABEX
             Exiled.Events.Handlers.Player.Spawning -= OnPlayerSpawning;
             Runing = false;
             Server.FriendlyFire = isFriendlyFire;
-            Map.Broadcast(3, $"[谁是凶手] : Classd阵营胜利.");
+            if (b != null)
+                Map.Broadcast(3, $"[谁是凶手] : Classd阵营胜利.");
             foreach (Player p in Player.List)
                 if (p.SessionVariables.ContainsKey("谁是凶手"))
                     p.SessionVariables.Remove("谁是凶手");
