@@ -265,10 +265,10 @@ namespace Exiled.API.Features
             var dying = new Events.EventArgs.DyingEventArgs(null, this);
             Handlers.Player.OnDying(dying);
             if (!dying.IsAllowed) return;
-            Handlers.Player.OnDied(new Events.EventArgs.DiedEventArgs(null, this, new CustomDamageHandler(DamageType.Unknown, reason)));
             Role = new Role(RoleType.Spectator);
             Health = 0f;
             Items.Clear();
+            Handlers.Player.OnDied(new Events.EventArgs.DiedEventArgs(null, this, new CustomDamageHandler(DamageType.Unknown, reason)));
         }
 
         public Item AddItem(ItemType type)

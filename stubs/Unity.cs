@@ -22,14 +22,6 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white => new Color(1f, 1f, 1f);
-
-        public static Color HSVToRGB(float H, float S, float V)
-        {
-            float h = (H - (float)Math.Floor(H)) * 6f, c = V * S, x = c * (1 - Math.Abs(h % 2 - 1)), m = V - c;
-            float[] rgb = h < 1 ? new[] { c, x, 0 } : h < 2 ? new[] { x, c, 0 } : h < 3 ? new[] { 0, c, x }
-                : h < 4 ? new[] { 0, x, c } : h < 5 ? new[] { x, 0, c } : new[] { c, 0, x };
-            return new Color(rgb[0] + m, rgb[1] + m, rgb[2] + m);
-        }
     }
 
     public static class Random
@@ -56,7 +48,7 @@ namespace UnityEngine
 
 namespace Mirror
 {
-    public struct ObjectDestroyMessage { }
+    public struct ObjectDestroyMessage { public uint netId; }
 
     public class NetworkConnection
     {
@@ -68,6 +60,8 @@ namespace Mirror
 
     public class NetworkIdentity
     {
+        private static int next;
+        public readonly uint netId = (uint)Interlocked.Increment(ref next);
         public UnityEngine.GameObject gameObject;
         public NetworkConnection connectionToClient;
     }

@@ -14,7 +14,7 @@ if (args.Length > 0)
     {
         string name = line.Substring(0, line.IndexOf(':')).Trim(), value = line.Substring(line.IndexOf(':') + 1).Trim();
         var property = typeof(ELVALIN_Config).GetProperty(name);
-        property.SetValue(plugin.Config, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(value));
+        property?.SetValue(plugin.Config, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(value));
     }
 try { plugin.OnEnabled(); plugin.OnRegisteringCommands(); }
 catch (Exception e) { Log.Error($"{plugin.Name} failed to enable: {e.Message}"); }
@@ -31,7 +31,7 @@ while ((input = Console.ReadLine()) != null && input != "quit")
             Player joined = Player.Join(words[1]);
             if (words.Length > 2) joined.SetRole(Enum.Parse<RoleType>(words[2]));
             break;
-        case "role": player?.SetRole(Enum.Parse<RoleType>(words[2])); break;
+        case "role" when words.Length > 2: player?.SetRole(Enum.Parse<RoleType>(words[2])); break;
         case "leave": player?.Leave(); break;
         case "round" when words[1] == "start": Round.Start(); break;
         case "round" when words[1] == "end": Round.EndRound(); break;

@@ -141,9 +141,8 @@ namespace IXLABEX
             response = $"缺少参数: color (玩家ID) (color颜色)";
             if (UserRecord.ELVALINPlugin.CheckAdmin(player.UserId, ref response))
             {
-                if (arguments.Count >= 2)
+                if (arguments.Count >= 2 && int.TryParse(arguments.Array[1], out int playerID))
                 {
-                    int playerID = int.Parse(arguments.Array[1]);
                     string RankColor = arguments.Array[2];
 
                     foreach (GameObject gameObject in PlayerManager.players)
@@ -220,7 +219,7 @@ namespace IXLABEX
             }
 
             response = "成功";
-            return false;
+            return true;
         }
     }
 

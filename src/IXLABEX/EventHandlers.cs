@@ -217,9 +217,7 @@ namespace IXLABEX
         {
             if ((Environment.TickCount - UserRecord.ELVALINPlugin.RunHear) > 8000)
             {
-                UserRecord.ELVALINPlugin.doThreadRun = new Thread(new ThreadStart(UserRecord.ELVALINPlugin.RunRoundThread));
-                UserRecord.ELVALINPlugin.doThreadRun.IsBackground = true;
-                UserRecord.ELVALINPlugin.doThreadRun.Start();
+                UserRecord.ELVALINPlugin.doThreadRun = Timing.RunCoroutine(UserRecord.ELVALINPlugin.RunRoundThread());
             }
 
 

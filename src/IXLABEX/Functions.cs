@@ -374,7 +374,7 @@ namespace IXLABEX
 					bool flag3 = gameObject != ply.GameObject;
 					if (flag3)
 					{
-						connectionToClient.Send<ObjectDestroyMessage>(default(ObjectDestroyMessage), 0);
+						connectionToClient.Send<ObjectDestroyMessage>(new ObjectDestroyMessage { netId = networkIdentity.netId }, 0);
 					}
 					object[] parameters = new object[]
 					{

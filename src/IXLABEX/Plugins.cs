@@ -43,13 +43,13 @@ namespace IXLABEX
             ItemType.KeycardNTFLieutenant, ItemType.KeycardNTFCommander, ItemType.KeycardFacilityManager, ItemType.KeycardChaosInsurgency,
             ItemType.KeycardO5, ItemType.Coin
         };
-        public Thread doThreadRun = null;
+        public CoroutineHandle? doThreadRun = null;
         public Thread doThreadPost = null;
         
         public Plugins()
         {
         }
-        public void RunRoundThread()
+        public IEnumerator<float> RunRoundThread()
         {
             while (true)
             {
@@ -59,8 +59,8 @@ namespace IXLABEX
                     if (UserRecord.ELVALINPlugin.Config.回合超时结束 && roundtime >= UserRecord.ELVALINPlugin.Config.回合超时结束时间)
                     {
                         Map.Broadcast(5, "回合结束时间已到,比赛被强制结束并判平局!");
-                        System.Threading.Thread.Sleep(3000);
-                        bool hasScp = true;
+                        yield return Timing.WaitForSeconds(3f);
+                        bool hasScp = false;
                         foreach (Player item in Player.List)
                         {
                             if (item.Role!= RoleType.Spectator)
@@ -76,6 +76,7 @@ namespace IXLABEX
                                 }
                             }
                         }
+                        Round.EndRound();
 
                     }
                 }
@@ -114,7 +115,7 @@ namespace IXLABEX
                         AddLog("RunThread:" + ex.Message, "Error");
                     }
                 }
-                System.Threading.Thread.Sleep(3000);
+                yield return Timing.WaitForSeconds(3f);
             }
 
         }
@@ -124,7 +125,7 @@ namespace IXLABEX
         /// </summary>
         public void RunPostThread()
         {
-            while (true)
+            while (doThreadPost == Thread.CurrentThread)
             {
                 if (UserRecord.PostList.Count > 0)
                 {
@@ -519,9 +520,7 @@ namespace IXLABEX
 
             if (doThreadRun == null)
             {
-                doThreadRun = new System.Threading.Thread(new ThreadStart(RunRoundThread));
-                doThreadRun.IsBackground = true;
-                doThreadRun.Start();
+                doThreadRun = Timing.RunCoroutine(RunRoundThread());
             }
             if (doThreadPost == null)
             {
@@ -601,6 +600,9 @@ namespace IXLABEX
         void ShutdownThis()
         {
             if (EventHandlers() == null) return;
+            if (doThreadRun != null) Timing.KillCoroutines(doThreadRun.Value);
+            doThreadRun = null;
+            doThreadPost = null;
 
             Handlers.Player.Joined -= EventHandlers().Joined;
             Handlers.Player.Destroying -= EventHandlers().PlayerDestroying;
@@ -678,6 +680,7 @@ namespace IXLABEX
             foreach (var gameObject in PlayerManager.players)
             {
                 Player player = Player.Get(gameObject);
+                if (player == null) continue;
                 //错误noclip清除
                 if (player.SessionVariables.ContainsKey("NoClip_Sta")) player.SessionVariables.Remove("NoClip_Sta");
 

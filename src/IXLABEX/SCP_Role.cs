@@ -46,13 +46,11 @@ namespace IXLABEX
         }
 
         /// <summary>
-        /// 角色只在玩家在服务器内且活着时算数(OnlyAlive)
+        /// 角色只在玩家在服务器内时算数(OnlyAlive)；死亡时由Died结束，死亡事件里仍算数
         /// </summary>
         static bool Counts(RoleEntry entry)
         {
-            if (!entry.OnlyAlive) return true;
-            Player player = Player.Get(entry.UserId);
-            return player != null && player.Role.Team != Team.RIP;
+            return !entry.OnlyAlive || Player.Get(entry.UserId) != null;
         }
 
         static bool Any(System.Predicate<RoleEntry> match)

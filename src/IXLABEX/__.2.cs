@@ -63,9 +63,8 @@ namespace IXLABEX
 					else
 					{
 						bool flag4 = arguments.Count >= 2;
-						if (flag4)
+						if (flag4 && int.TryParse(arguments.Array[1], out int i))
 						{
-							int i = int.Parse(arguments.Array[1]);
 							string rankname = arguments.Array[2];
 							foreach (UnityEngine.GameObject gameObject in PlayerManager.players)
 							{

@@ -63,10 +63,8 @@ namespace IXLABEX
 					else
 					{
 						bool flag4 = arguments.Count >= 2;
-						if (flag4)
+						if (flag4 && int.TryParse(arguments.Array[1], out int id) && int.TryParse(arguments.Array[2], out int level))
 						{
-							int id = int.Parse(arguments.Array[1]);
-							int level = int.Parse(arguments.Array[2]);
 							foreach (UnityEngine.GameObject gameObject in PlayerManager.players)
 							{
 								bool flag5 = gameObject == null;

@@ -41,7 +41,7 @@ namespace IXLABEX
 
 		public void Dying(DyingEventArgs evv)
 		{
-			UserRecord userRecord = UserRecord.UserRecordList.Find((UserRecord r) => r.UserID == evv.Target.UserId);
+			UserRecord userRecord = UserRecord.UserRecordList.Find((UserRecord r) => r.UserID == evv.Killer?.UserId);
 			bool flag = userRecord != null;
 			if (flag)
 			{

@@ -96,7 +96,7 @@ namespace IXLABEX.娱乐
                     }
                 }
 
-                if (time >= (60 * 15)) { Map.Broadcast(3, "<i><b>到达时限！游戏结束</b></i>"); }
+                if (time >= 600) { Map.Broadcast(3, "<i><b>到达时限！游戏结束</b></i>"); }
                 if (Warhead.IsDetonated) { Map.Broadcast(3, "核弹爆炸！本次游戏结束"); }
                 Thread.Sleep(5000);
 

@@ -34,9 +34,8 @@ namespace IXLABEX
             if (!UserRecord.ELVALINPlugin.CheckAdmin(player.UserId, ref response)) return false;
 
             //如果提供了玩家id进行操作
-            if (arguments.Count >= 2)
+            if (arguments.Count >= 2 && int.TryParse(arguments.Array[1], out int id))
             {
-                int id = int.Parse(arguments.Array[1]);
 
                 string tusu = arguments.Array[2];
 

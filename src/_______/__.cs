@@ -35,10 +35,12 @@ namespace IXLABEX.命令
                 return false;
             }
 
+            response = "无权限请联系腐竹";
+            if (!UserRecord.ELVALINPlugin.CheckAdmin(player.UserId, ref response)) return false;
+
             //如果提供了玩家id进行操作
-            if (arguments.Count >= 2)
+            if (arguments.Count >= 2 && int.TryParse(arguments.Array[1], out int id))
             {
-                int id = int.Parse(arguments.Array[1]);
                 string tusu = arguments.Array[2];
                 foreach (var player1 in Exiled.API.Features.Player.List)
                 {

@@ -49,7 +49,7 @@ namespace IXLABEX
                 float B = float.Parse(arguments.Array[3]);
 
                 //延时设置房间颜色 - 等待人物进入房间再执行
-                Timing.CallDelayed(5, () => { player.CurrentRoom.FlickerableLightController.OverrideLightsColor(UnityEngine.Color.HSVToRGB(R, G, B), 0.9f, 0.5f); });
+                Timing.CallDelayed(5, () => { player.CurrentRoom.FlickerableLightController.OverrideLightsColor(new UnityEngine.Color(R, G, B), 0.9f, 0.5f); });
 
 
                 //返回信息

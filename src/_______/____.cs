@@ -20,11 +20,6 @@ namespace IXLABEX
                 return false;
             }
 
-            if (Arguments.Count < 2)
-            {
-                return true;
-            }
-
             Exiled.API.Features.Player player = Exiled.API.Features.Player.Get((sender as CommandSender).SenderId);
             if (player == null || player.IsHost)
             {

@@ -52,7 +52,7 @@ namespace IXLABEX.Tests
             void Ride()
             {
                 rider.Position = new Vector3(qbl.Position.x + 3f, qbl.Position.y, qbl.Position.z);
-                TestHost.Run(rider, "骑乔碧萝");
+                Assert.True(TestHost.Run(rider, out _, "骑乔碧萝"));
                 Assert.True(乔碧萝.Instance.hasQblTarget);
             }
 
@@ -85,6 +85,8 @@ namespace IXLABEX.Tests
             Assert.False(TestHost.Run(player, out string response, "投诉", other.Id.ToString(), "挂机"));
             Assert.Equal("投诉功能未开启!", response);
             UserRecord.ELVALINPlugin.Config.Complain = true;
+            UserRecord.ELVALINPlugin.Config.AdminSteamID = player.UserId;
+            Assert.False(TestHost.Run(other, out _, "投诉", player.Id.ToString(), "挂机"));
             Assert.True(TestHost.Run(player, out _, "投诉", other.Id.ToString(), "挂机"));
             Assert.Equal("挂机", other.RankName);
             Assert.Equal($"玩家 {other.Nickname} 的称号被设置为挂机", player.LastBroadcast());
@@ -103,9 +105,9 @@ namespace IXLABEX.Tests
             Assert.False(room.LightsOn);
             Assert.True(TestHost.Run(admin, out _, "fjlight", "0.5"));
             Assert.True(room.LightsOn);
-            Assert.True(TestHost.Run(admin, out _, "Color", "0", "1", "1"));
-            Assert.True(TestHost.WaitFor(() => room.FlickerableLightController.LightIntensity != 1f, 7));
-            Assert.True(TestHost.WaitFor(() => room.Color.Equals(new Color(1f, 0f, 0f)), 2));
+            Assert.True(TestHost.WaitFor(() => room.FlickerableLightController.LightIntensity == 0.5f, 7));
+            Assert.True(TestHost.Run(admin, out _, "Color", "1", "0", "0.5"));
+            Assert.True(TestHost.WaitFor(() => room.Color.Equals(new Color(1f, 0f, 0.5f)), 7));
             Assert.False(TestHost.Run(admin, out _, "fjcolor", "0", "1"));
             Assert.Equal(Color.white, room.Color);
         }
@@ -193,15 +195,15 @@ namespace IXLABEX.Tests
         }
 
         [Fact]
-        public void RoundTimeOutLeavesOnePlayerAlive()
+        public void RoundTimeOutEndsTheRoundAsADraw()
         {
             Plugins plugin = TestHost.Reset(c => { c.回合超时结束 = true; c.回合超时结束时间 = 0f; });
             Player[] players = TestHost.Join(3).Append(TestHost.Join(RoleType.Spectator)).ToArray();
             Round.Start();
-            new System.Threading.Thread(plugin.RunRoundThread) { IsBackground = true }.Start();
-            Assert.True(TestHost.WaitFor(() => players.Count(p => p.Role != RoleType.Spectator) == 1, 6));
+            plugin.doThreadRun = Timing.RunCoroutine(plugin.RunRoundThread());
+            Assert.True(TestHost.WaitFor(() => !Round.IsStarted, 6));
+            Assert.All(players, p => Assert.Equal(RoleType.Spectator, p.Role.Type));
             Assert.Contains("回合结束时间已到,比赛被强制结束并判平局!", players[0].Broadcasts);
-            plugin.Config.回合超时结束 = false;
         }
 
         [Fact]

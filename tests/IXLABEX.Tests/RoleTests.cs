@@ -17,7 +17,7 @@ namespace IXLABEX.Tests
         {
             TestHost.Reset(c => c.启用燕双鹰 = true);
             Player admin = TestHost.Join();
-            TestHost.Run(admin, "变燕双鹰");
+            Assert.True(TestHost.Run(admin, out _, "变燕双鹰"));
             Assert.Equal((RoleType.NtfCaptain, "燕双鹰", "#2959FF"), (admin.Role.Type, admin.RankName, admin.RankColor));
             Assert.Contains("欢迎加入本服最强战斗双鹰燕双鹰", admin.LastBroadcast());
             Assert.Contains("Chaos insurgency Has been respawned", Cassie.Messages);

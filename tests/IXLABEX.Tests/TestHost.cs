@@ -27,9 +27,10 @@ namespace IXLABEX.Tests
             new Plugins().OnRegisteringCommands();
         }
 
-        // A fresh game behind the licence check: no subscribers, no players, no round; the plug-in as UserRecord knows it.
+        // A fresh game behind the licence check: no subscribers, no round thread, no players, no round; the plug-in as UserRecord knows it.
         public static Plugins Reset(Action<ELVALIN_Config> configure = null)
         {
+            if (UserRecord.ELVALINPlugin?.doThreadRun != null) MEC.Timing.KillCoroutines(UserRecord.ELVALINPlugin.doThreadRun.Value);
             foreach (Type type in new[] { typeof(Exiled.Events.Handlers.Player), typeof(Exiled.Events.Handlers.Server), typeof(Exiled.Events.Handlers.Warhead) })
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
                     field.SetValue(null, null);

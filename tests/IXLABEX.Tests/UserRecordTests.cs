@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading;
 using Exiled.API.Features;
 using Exiled.Events.EventArgs;
+using MEC;
 using Xunit;
 using PlayerEvents = Exiled.Events.Handlers.Player;
 using ServerEvents = Exiled.Events.Handlers.Server;
@@ -39,7 +40,7 @@ namespace IXLABEX.Tests
             Assert.Contains("称号: <老兵>", response);
             Assert.True(TestHost.Run(player, out response, "cz"));
             Assert.Contains("称号为:老兵", response);
-            Assert.True(TestHost.Run(player, out response, "shop", "a", "b"));
+            Assert.True(TestHost.Run(player, out response, "shop"));
             Assert.Contains("称号 老兵", response);
 
             TestHost.Reset(c => c.积分 = true);
@@ -99,15 +100,16 @@ namespace IXLABEX.Tests
         }
 
         [Fact]
-        public void DeathsAddPoints()
+        public void KillsAddPointsToTheKiller()
         {
             Handlers(TestHost.Reset(c => c.积分 = true));
             积分管理.积分.Register(UserRecord.ELVALINPlugin.Config);
-            Player human = TestHost.Join(), scp = TestHost.Join(RoleType.Scp173);
+            Player killer = TestHost.Join(), human = TestHost.Join(), scp = TestHost.Join(RoleType.Scp173);
             Assert.Equal(1, Record(human).JF);
-            human.Kill("test");
+            Exiled.Events.Handlers.Player.OnDying(new DyingEventArgs(killer, human));
+            Exiled.Events.Handlers.Player.OnDying(new DyingEventArgs(killer, scp));
             scp.Kill("test");
-            Assert.Equal((11, 26), (Record(human).JF, Record(scp).JF));
+            Assert.Equal((36, 1, 1), (Record(killer).JF, Record(human).JF, Record(scp).JF));
             积分管理.积分.UnRegister();
         }
 
@@ -130,7 +132,7 @@ namespace IXLABEX.Tests
             Handlers(TestHost.Reset());
             Player player = TestHost.Join();
             UserRecord.SetMoreColor(player.UserId, true);
-            new Thread(UserRecord.ELVALINPlugin.RunRoundThread) { IsBackground = true }.Start();
+            UserRecord.ELVALINPlugin.doThreadRun = Timing.RunCoroutine(UserRecord.ELVALINPlugin.RunRoundThread());
             Assert.True(TestHost.WaitFor(() => UserRecord.FMoreColor.Contains(player.RankColor), 2));
             string first = player.RankColor;
             Assert.True(TestHost.WaitFor(() => player.RankColor != first && UserRecord.FMoreColor.Contains(player.RankColor), 5));
@@ -147,8 +149,9 @@ namespace IXLABEX.Tests
             Assert.Contains(player.UserId, File.ReadAllText(UserRecord.FileName));
             UserRecord.SaveAllUser(null);
             Assert.Contains(UserRecord.PostList, line => line.StartsWith(player.UserId + "\t"));
-            new Thread(UserRecord.ELVALINPlugin.RunPostThread) { IsBackground = true }.Start();
+            (UserRecord.ELVALINPlugin.doThreadPost = new Thread(UserRecord.ELVALINPlugin.RunPostThread) { IsBackground = true }).Start();
             Assert.True(TestHost.WaitFor(() => UserRecord.PostList.Count == 0, 30));
+            UserRecord.ELVALINPlugin.doThreadPost = null;
         }
     }
 }

@@ -18,7 +18,7 @@ namespace IXLABEX
         private List<Player> GBZ = new List<Player>();
         private bool qcxz { get; set; } = false;
         private int Number = 0;
-        private void MM()
+        private IEnumerator<float> MM()
         {
             bool su = true;
             while (Round.IsStarted)
@@ -33,7 +33,7 @@ namespace IXLABEX
                     Map.Broadcast(5, "Scp173阵营全部死亡：ClassD失败.");
                     su = false;
                 }
-                Thread.Sleep(1000);
+                yield return Timing.WaitForSeconds(1f);
                 if (!su)
                     break;
             }
@@ -272,11 +272,7 @@ namespace IXLABEX
                         break;
                 }
             }      
-            Thread SJS = new Thread(MM)
-            {
-                IsBackground = true
-            };
-            SJS.Start();
+            Timing.RunCoroutine(MM());
             Exiled.Events.Handlers.Player.Spawning += OnPlayerSpawning;
         }
     }

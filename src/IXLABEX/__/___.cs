@@ -35,7 +35,7 @@ namespace IXLABEX
                 {
                     break;
                 }
-                Thread.Sleep(20);
+                yield return Timing.WaitForSeconds(0.02f);
             }
             yield return Timing.WaitForSeconds(1f);
         }

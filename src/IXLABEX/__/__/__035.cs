@@ -47,9 +47,8 @@ namespace IXLABEX
                 else
                 {
                     bool flag7 = arguments.Count >= 2;
-                    if (flag7)
+                    if (flag7 && int.TryParse(arguments.Array[1], out int num2))
                     {
-                        int num2 = int.Parse(arguments.Array[1]);
                         string item = arguments.Array[2];
                         foreach (GameObject gameObject in PlayerManager.players)
                         {

@@ -66,7 +66,7 @@ namespace IXLABEX
                     {
                         燕双鹰._燕双鹰.CreateScp2Eagle(player);
                         response = string.Format("燕双鹰变身完成！", new object[0]);
-                        result = false;
+                        result = true;
                     }
                 }
             }
