@@ -106,8 +106,8 @@ namespace IXLABEX.Tests
             积分管理.积分.Register(UserRecord.ELVALINPlugin.Config);
             Player killer = TestHost.Join(), human = TestHost.Join(), scp = TestHost.Join(RoleType.Scp173);
             Assert.Equal(1, Record(human).JF);
-            Exiled.Events.Handlers.Player.OnDying(new DyingEventArgs(killer, human));
-            Exiled.Events.Handlers.Player.OnDying(new DyingEventArgs(killer, scp));
+            PlayerEvents.OnDying(new DyingEventArgs(killer, human));
+            PlayerEvents.OnDying(new DyingEventArgs(killer, scp));
             scp.Kill("test");
             Assert.Equal((36, 1, 1), (Record(killer).JF, Record(human).JF, Record(scp).JF));
             积分管理.积分.UnRegister();
