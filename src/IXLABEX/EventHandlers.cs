@@ -16,24 +16,24 @@ namespace IXLABEX
     public class EventHandlers
     {
 
-        private readonly Plugins dl;
+        private readonly Plugins plugin;
 
-        public EventHandlers(Plugins Pl)
+        public EventHandlers(Plugins plugin)
         {
-            this.dl = Pl;
+            this.plugin = plugin;
         }
 
         public void Joined(JoinedEventArgs ev)
         {
-            if (this.dl.Config.WhiteEnabled)
+            if (this.plugin.Config.WhiteEnabled)
             {
                 string uIPAddress = ev.Player.Connection.address;
-                this.dl.AddLog("PlayerIP" + uIPAddress, "CheckPlayerIPWhite");
+                this.plugin.AddLog("PlayerIP" + uIPAddress, "CheckPlayerIPWhite");
                 string uUserId = ev.Player.UserId;
                 string uUserName = string.Empty;
                 if (!UserRecord.CheckWhite(uUserId, ref uUserName))
                 {
-                    this.dl.AddLog(uUserId + "没有白名单", BanHandler.BanType.UserId.ToString());
+                    this.plugin.AddLog(uUserId + "没有白名单", BanHandler.BanType.UserId.ToString());
                     BanHandler.ProcessBanItem(uIPAddress, BanHandler.BanType.IP);
                 }
             }
@@ -42,7 +42,7 @@ namespace IXLABEX
 
         public void PlayerDestroying(DestroyingEventArgs ev)
         {
-            UserRecord.LeveUser(ev.Player.UserId);
+            UserRecord.LeaveUser(ev.Player.UserId);
 
         }
 
@@ -73,7 +73,7 @@ namespace IXLABEX
 
         public void UsingItem(UsingItemEventArgs ev)
         {
-            bool flag = ev.Item.Type == ItemType.SCP207 && this.dl.Config.ColaEnabled;
+            bool flag = ev.Item.Type == ItemType.SCP207 && this.plugin.Config.ColaEnabled;
             if (flag)
             {
                 ev.Player.ShowHint("【再生剂】包含的病毒\n防止该玩家复活无效，再生剂失效！", 3f);
@@ -96,7 +96,7 @@ namespace IXLABEX
         public void ReloadingWeapon(ReloadingWeaponEventArgs ev)
         {
 
-            bool flag2 = this.dl.Config.FullAmmo;
+            bool flag2 = this.plugin.Config.FullAmmo;
             if (flag2)
             {
                 bool flag3 = ev.Firearm.Ammo < 30;
@@ -119,7 +119,7 @@ namespace IXLABEX
         public void DryfiringWeapon(DryfiringWeaponEventArgs ev)
         {
 
-            bool flag2 = this.dl.Config.FullAmmo;
+            bool flag2 = this.plugin.Config.FullAmmo;
             if (flag2)
             {
                 bool flag3 = ev.Firearm.Ammo < 30;
@@ -139,7 +139,7 @@ namespace IXLABEX
         {
 
 
-            if (ev.Handler != null && ev.Handler.Type == DamageType.Scp207 && this.dl.Config.ColaEnabled)
+            if (ev.Handler != null && ev.Handler.Type == DamageType.Scp207 && this.plugin.Config.ColaEnabled)
             {
                 ev.Amount = 0f;
                 ev.IsAllowed = false;
@@ -168,9 +168,9 @@ namespace IXLABEX
 
         }
 
-        public void Spawning(SpawningEventArgs Ev)
+        public void Spawning(SpawningEventArgs ev)
         {
-            Player player = Ev.Player;
+            Player player = ev.Player;
             bool flag = player.SessionVariables.ContainsKey("无延迟");
             if (flag)
             {
@@ -215,19 +215,19 @@ namespace IXLABEX
         }
         public void OnRoundStart()
         {
-            if ((Environment.TickCount - UserRecord.ELVALINPlugin.RunHear) > 8000)
+            if ((Environment.TickCount - UserRecord.ELVALINPlugin.RunHeartbeat) > 8000)
             {
                 UserRecord.ELVALINPlugin.doThreadRun = Timing.RunCoroutine(UserRecord.ELVALINPlugin.RunRoundThread());
             }
 
 
 
-            if (!谁是凶手._谁是凶手.Runing)
+            if (!谁是凶手.Instance.Running)
             {
-                CoroutineHandle _Hander = Timing.RunCoroutine(this.dl.DoRoundStart());
+                CoroutineHandle handle = Timing.RunCoroutine(this.plugin.DoRoundStart());
                 Timing.CallDelayed(5f, delegate ()
                 {
-                    Timing.KillCoroutines(_Hander);
+                    Timing.KillCoroutines(handle);
                 });
             }
 
@@ -276,7 +276,7 @@ namespace IXLABEX
                 }
                 else
                 {
-                    bool flag3 = itemType != ItemType.KeycardO5 && Array.IndexOf(this.dl.CardItem, itemType) >= 0;
+                    bool flag3 = itemType != ItemType.KeycardO5 && Array.IndexOf(this.plugin.CardItem, itemType) >= 0;
                     if (flag3)
                     {
                         ev.Pickup.Destroy();
@@ -286,12 +286,12 @@ namespace IXLABEX
                         bool flag5 = num <= 11;
                         if (flag5)
                         {
-                            ply.AddItem(this.dl.CardItem[num]);
-                            bool flag6 = this.dl.CardItem[num] == ItemType.KeycardO5;
+                            ply.AddItem(this.plugin.CardItem[num]);
+                            bool flag6 = this.plugin.CardItem[num] == ItemType.KeycardO5;
                             if (flag6)
                             {
-                                string text = string.Format("{0} 拾取了 {1} 变换成 {2}", ply.Nickname, Functions.ItemNameToChinese(itemType), Functions.ItemNameToChinese(this.dl.CardItem[num]));
-                                this.dl.ShowHint(ply, text, 3);
+                                string text = string.Format("{0} 拾取了 {1} 变换成 {2}", ply.Nickname, Functions.ItemNameToChinese(itemType), Functions.ItemNameToChinese(this.plugin.CardItem[num]));
+                                this.plugin.ShowHint(ply, text, 3);
                             }
                         }
 

@@ -352,7 +352,7 @@ namespace IXLABEX
 			yield return Timing.WaitForSeconds(1f);
 		}
 
-		public static void SetPlayerScale(Player ply, float ScallValue, float y = 123.45f, float z = 789.01f)
+		public static void SetPlayerScale(Player ply, float ScaleValue, float y = 123.45f, float z = 789.01f)
 		{
 			try
 			{
@@ -360,14 +360,14 @@ namespace IXLABEX
 				bool flag = y == 123.45f;
 				if (flag)
 				{
-					y = ScallValue;
+					y = ScaleValue;
 				}
 				bool flag2 = z == 789.01f;
 				if (flag2)
 				{
-					z = ScallValue;
+					z = ScaleValue;
 				}
-				ply.GameObject.transform.localScale = new Vector3(ScallValue, y, z);
+				ply.GameObject.transform.localScale = new Vector3(ScaleValue, y, z);
 				foreach (GameObject gameObject in PlayerManager.players)
 				{
 					NetworkConnection connectionToClient = gameObject.GetComponent<NetworkIdentity>().connectionToClient;
@@ -386,14 +386,14 @@ namespace IXLABEX
 				Log.Info(string.Format("Pname=[{0}] PscallValue=[{1}]  PyValue==[{2}]  PzValue==[{3}]", new object[]
 				{
 					ply.Nickname,
-					ScallValue,
+					ScaleValue,
 					y,
 					z
 				}));
 			}
-			catch (Exception ev)
+			catch (Exception e)
 			{
-				Log.Error(string.Format("设置 {0} 大小失败： {1}", ply.Nickname, ev));
+				Log.Error(string.Format("设置 {0} 大小失败： {1}", ply.Nickname, e));
 			}
 		}
 

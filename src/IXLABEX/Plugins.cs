@@ -29,14 +29,14 @@ namespace IXLABEX
     public class Plugins : Plugin<ELVALIN_Config>
     {
         private EventHandlers eventHandlers; // 监听事件
-        public int RunHear = 0;
+        public int RunHeartbeat = 0;
 
         // 插件基本信息
         private readonly string _author = "PluginAuthor";
         private readonly string _name = "IXLABEX";
         private readonly string _prefix = "elvalin_sec";
         private readonly Version _version = new Version(1, 0, 0);
-        private readonly Version _requirexiledVersion = new Version(1, 0, 0);
+        private readonly Version _requiredExiledVersion = new Version(1, 0, 0);
 
         public readonly ItemType[] CardItem = { ItemType.KeycardJanitor, ItemType.KeycardScientist, ItemType.KeycardResearchCoordinator,
             ItemType.KeycardZoneManager, ItemType.KeycardGuard, ItemType.KeycardNTFOfficer, ItemType.KeycardContainmentEngineer,
@@ -80,7 +80,7 @@ namespace IXLABEX
 
                     }
                 }
-                RunHear = System.Environment.TickCount;
+                RunHeartbeat = System.Environment.TickCount;
 
                 foreach (var gameObject in PlayerManager.players)
                 {
@@ -89,23 +89,23 @@ namespace IXLABEX
 
                     try
                     {
-                        UserRecord Records = UserRecord.UserRecordList.Find(xx => xx.UserID == p.UserId);
-                        if (Records != null)
+                        UserRecord record = UserRecord.UserRecordList.Find(x => x.UserID == p.UserId);
+                        if (record != null)
                         {
                             if (Config.RankColorEnabled)
                             {
-                                if (Records.CanMoreColor >= 0)
+                                if (record.CanMoreColor >= 0)
                                 {
                                     try
                                     {
-                                        if (Records.CanMoreColor >= UserRecord.FMoreColor.Length) Records.CanMoreColor = 0;
-                                        p.RankColor = UserRecord.FMoreColor[Records.CanMoreColor];
+                                        if (record.CanMoreColor >= UserRecord.FMoreColor.Length) record.CanMoreColor = 0;
+                                        p.RankColor = UserRecord.FMoreColor[record.CanMoreColor];
                                     }
                                     catch
                                     {
                                         p.RankColor = null;
                                     }
-                                    Records.CanMoreColor++;
+                                    record.CanMoreColor++;
                                 }
                             }
                         }
@@ -223,7 +223,7 @@ namespace IXLABEX
 
         public override Version Version => _version;
 
-        public override Version RequiredExiledVersion => _requirexiledVersion;
+        public override Version RequiredExiledVersion => _requiredExiledVersion;
 
         private EventHandlers EventHandlers()
         {
@@ -550,7 +550,7 @@ namespace IXLABEX
 
             if (Config.IsGuard)
             {
-                保安队长.sCP_Guard.Register(Config);
+                保安队长.Instance.Register(Config);
                 Log.Info("IXLABEX保安队长功能=开启");
             }
             if (Config.IsScp035)
@@ -565,12 +565,12 @@ namespace IXLABEX
             }
             if (Config.启用燕双鹰)
             {
-                燕双鹰._燕双鹰.Register(Config);
+                燕双鹰.Instance.Register(Config);
                 Log.Info("IXLABEX燕双鹰消防功能=开启");
             }
             if (Config.启用SCP1048)
             {
-                SCP1048_A._Scp1048.Register();
+                SCP1048_A.Instance.Register();
                 Log.Info("IXLABEXSCP1048A=开启");
             }
             if (Config.积分)
@@ -590,7 +590,7 @@ namespace IXLABEX
             }
             if (Config.娱乐_谁是凶手)
             {
-                谁是凶手._谁是凶手.Register(Config);
+                谁是凶手.Instance.Register(Config);
                 Log.Info("IXLABEX匪夷所思之谁是凶手=开启");
             }
 
@@ -622,7 +622,7 @@ namespace IXLABEX
 
             if (Config.IsGuard)
             {
-                保安队长.sCP_Guard.UnRegister();
+                保安队长.Instance.UnRegister();
                 Log.Info("IXLABEX保安队长功能=关闭");
             }
             if (Config.IsScp035)
@@ -637,7 +637,7 @@ namespace IXLABEX
             }
             if (Config.启用SCP1048)
             {
-                SCP1048_A._Scp1048.UnRegister();
+                SCP1048_A.Instance.UnRegister();
                 Log.Info("IXLABEXSCP1048A=关闭");
             }
             if (Config.积分)
@@ -657,12 +657,12 @@ namespace IXLABEX
             }
             if (Config.娱乐_谁是凶手)
             {
-                谁是凶手._谁是凶手.UnRegister();
+                谁是凶手.Instance.UnRegister();
                 Log.Info("IXLABEX匪夷所思之谁是凶手=关闭");
             }
             if (Config.启用燕双鹰)
             {
-                燕双鹰._燕双鹰.UnRegister();
+                燕双鹰.Instance.UnRegister();
                 Log.Info("IXLABEX燕双鹰消防功能=关闭");
             }
         }
@@ -675,7 +675,7 @@ namespace IXLABEX
                 Functions.Broadcast("正式上班提示：本回合开局后所有人角色已被重置到163区执勤，1265乱杀仍正常!", 3, false);
             }
 
-            bool dele = !Config.SCP181Enabled;
+            bool picked = !Config.SCP181Enabled;
 
             foreach (var gameObject in PlayerManager.players)
             {
@@ -688,7 +688,7 @@ namespace IXLABEX
                 {
                     player.SessionVariables.Add("NoClip_Sta", null);
                 }
-                if (!dele && player.Role == RoleType.ClassD)
+                if (!picked && player.Role == RoleType.ClassD)
                 {
                     player.SessionVariables["RankName_1"] = null;
                     player.SessionVariables["RankName_0"] = player.RankName;
@@ -696,7 +696,7 @@ namespace IXLABEX
                     player.RankName = "宝石分部冰箱";
                     player.RankColor = "silver";
 
-                    dele = true;
+                    picked = true;
                 }
             }
         }

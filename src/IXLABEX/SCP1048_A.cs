@@ -7,7 +7,7 @@ namespace IXLABEX
 {
     public class SCP1048_A
     {
-        public static SCP1048_A _Scp1048 = new SCP1048_A();
+        public static SCP1048_A Instance = new SCP1048_A();
 
         /// <summary>
         /// 回合开始：随机一个DBOY成为SCP-1048-A，并缩小
@@ -21,7 +21,7 @@ namespace IXLABEX
                 Player player = RandomElement.RandomItem(list);
                 SCP_Role.DelRoleByPlayer(player.UserId);
                 SCP_Role.AddRole(player.UserId, SCP_Role.RoleName.SCP1048, "SCP-1048-A", true);
-                乔碧萝.Instance.Setrank_new("SCP-1048-A", "pink", player);
+                乔碧萝.Instance.SetRank("SCP-1048-A", "pink", player);
                 Common.SendHintSCP("SCP-1048-A", player, "<color=#FF96DE>你是SCP-1048-A</color>", 6);
                 Functions.SetPlayerScale(player, 0.5f);
             }
@@ -33,7 +33,7 @@ namespace IXLABEX
             if (flag)
             {
                 Functions.SetPlayerScale(ev.Target, 1f);
-                乔碧萝.Instance.Setrank_new(string.Empty, string.Empty, ev.Target);
+                乔碧萝.Instance.SetRank(string.Empty, string.Empty, ev.Target);
             }
         }
 

@@ -28,7 +28,7 @@ namespace IXLABEX
         {
             SCP_Role.DelRoleByPlayer(player.UserId);
             SCP_Role.AddRole(player.UserId, SCP_Role.RoleName.SCP035, "SCP-035", true);
-            乔碧萝.Instance.Setrank_new("SCP-035", "red", player);
+            乔碧萝.Instance.SetRank("SCP-035", "red", player);
             Common.SendHintSCP("SCP-035", player, "<color=red>你是SCP-035</color>", 6);
             return true;
         }
@@ -38,7 +38,7 @@ namespace IXLABEX
             bool flag = SCP_Role.IsRole(ev.Target.UserId, SCP_Role.RoleName.SCP035);
             if (flag)
             {
-                乔碧萝.Instance.Setrank_new(string.Empty, string.Empty, ev.Target);
+                乔碧萝.Instance.SetRank(string.Empty, string.Empty, ev.Target);
             }
         }
 

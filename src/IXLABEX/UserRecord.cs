@@ -109,7 +109,7 @@ namespace IXLABEX
             return true;
         }
 
-        public static void LeveUser(string userId)
+        public static void LeaveUser(string userId)
         {
             if (Find(userId) != null) Save();
         }

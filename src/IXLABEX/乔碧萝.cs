@@ -18,11 +18,11 @@ namespace IXLABEX
         public Player QblSourcePlayer = null;
         public int QblPlayerId;
         public string qblUserId;
-        public List<CoroutineHandle> Coroutines3 = new List<CoroutineHandle>();
+        public List<CoroutineHandle> Coroutines = new List<CoroutineHandle>();
         public bool hasQblTarget;
         public Player QblTarget = null;
 
-        public System.Collections.Generic.IEnumerator<float> SecondCounter3()
+        public System.Collections.Generic.IEnumerator<float> RideQbl()
         {
             for (; ; )
             {
@@ -47,14 +47,14 @@ namespace IXLABEX
             this.hasQblTarget = false;
             this.QblSourcePlayer = null;
             this.QblTarget = null;
-            foreach (CoroutineHandle handle in this.Coroutines3)
+            foreach (CoroutineHandle handle in this.Coroutines)
             {
                 Timing.KillCoroutines(new CoroutineHandle[]
                 {
                     handle
                 });
             }
-            this.Coroutines3.Clear();
+            this.Coroutines.Clear();
         }
         public void OnRoundEnd(RoundEndedEventArgs ev)
         {
@@ -83,7 +83,7 @@ namespace IXLABEX
                 this.QblTarget = null;
             }
         }
-        public void Setrank_new(string text, string color, Player player)
+        public void SetRank(string text, string color, Player player)
         {
             bool flag = !player.GlobalBadge.HasValue;
             if (flag)
@@ -107,7 +107,7 @@ namespace IXLABEX
                     this.QblSourcePlayer = ev.Target;
                     this.QblPlayer = null;
                     this.qblUserId = null;
-                    this.Setrank_new("<color=red>阴间修女</color>", "red", ev.Target);
+                    this.SetRank("<color=red>阴间修女</color>", "red", ev.Target);
                     Map.Broadcast(10, "<size=30><color=red>" + ev.Target.Nickname + "成为了乔碧萝，从灰雾领域中来到人间</color></size>", global::Broadcast.BroadcastFlags.Normal, false);
                 }
                 DamageType type = ev.Handler.Type;
@@ -130,9 +130,9 @@ namespace IXLABEX
         }
         public void Register(ELVALIN_Config Config)
         {
-            this.IsEnabled_got(Config.IsQBL);
-            bool isEnabled_got = this.IsEnabled_got();
-            if (isEnabled_got)
+            this.SetEnabled(Config.IsQBL);
+            bool isEnabled = this.IsEnabled();
+            if (isEnabled)
             {
                 Exiled.Events.Handlers.Player.Died += this.OnPlayerDeath;
                 Exiled.Events.Handlers.Server.RoundStarted += this.RoundStarted;
@@ -144,8 +144,8 @@ namespace IXLABEX
 
         public void UnRegister()
         {
-            bool isEnabled_got = this.IsEnabled_got();
-            if (isEnabled_got)
+            bool isEnabled = this.IsEnabled();
+            if (isEnabled)
             {
                 Exiled.Events.Handlers.Player.Died -= this.OnPlayerDeath;
                 Exiled.Events.Handlers.Server.RoundStarted -= this.RoundStarted;
@@ -154,11 +154,11 @@ namespace IXLABEX
                 Exiled.Events.Handlers.Warhead.Detonated -= this.Detonated;
             }
         }
-        private bool IsEnabled_got()
+        private bool IsEnabled()
         {
             return this.enable;
         }
-        private void IsEnabled_got(bool 状态)
+        private void SetEnabled(bool 状态)
         {
             this.enable = 状态;
         }

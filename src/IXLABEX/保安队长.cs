@@ -15,7 +15,7 @@ namespace IXLABEX
         public const SCP_Role.RoleName roleName = SCP_Role.RoleName.保安队长;
 
         private bool enable = true;
-        public static 保安队长 sCP_Guard = new 保安队长();
+        public static 保安队长 Instance = new 保安队长();
         public static int DeadCount = 0;
         private bool 创建保安 = false;
         private int limit = 10;
@@ -70,28 +70,28 @@ namespace IXLABEX
         /// 触发死亡事件
         /// </summary>
         /// <param name="b"></param>
-        private void OnPlayerDied(DyingEventArgs b)
+        private void OnPlayerDied(DyingEventArgs ev)
         {
-            bool flag = this.enable && SCP_Role.IsRole(b.Target.UserId, SCP_Role.RoleName.保安队长);
+            bool flag = this.enable && SCP_Role.IsRole(ev.Target.UserId, SCP_Role.RoleName.保安队长);
             if (flag)
             {
                 bool flag2 = 保安队长.DeadCount == 0;
                 if (flag2)
                 {
                     保安队长.DeadCount = 1;
-                    b.IsAllowed = false;
-                    b.Target.Position = RoleType.FacilityGuard.GetRandomSpawnProperties().Item1;
-                    bool flag3 = b.Target.Health < 50f;
+                    ev.IsAllowed = false;
+                    ev.Target.Position = RoleType.FacilityGuard.GetRandomSpawnProperties().Item1;
+                    bool flag3 = ev.Target.Health < 50f;
                     if (flag3)
                     {
-                        b.Target.Health = 50f;
+                        ev.Target.Health = 50f;
                     }
-                    b.Target.ShowHint("游戏不会因为你的死亡而终止", 3f);
+                    ev.Target.ShowHint("游戏不会因为你的死亡而终止", 3f);
                 }
                 else
                 {
-                    b.Target.IsUsingStamina = true;
-                    乔碧萝.Instance.Setrank_new(string.Empty, string.Empty, b.Target);
+                    ev.Target.IsUsingStamina = true;
+                    乔碧萝.Instance.SetRank(string.Empty, string.Empty, ev.Target);
                     this.创建保安 = false;
                 }
             }

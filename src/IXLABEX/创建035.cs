@@ -37,9 +37,9 @@ namespace IXLABEX
             else
             {
 
-                Player player4 = Player.Get(((CommandSender)sender).SenderId);
-                response = string.Format("成为SCP035!", new object[0]);
-                bool flag6 = !UserRecord.ELVALINPlugin.CheckAdmin(player4.UserId, ref response);
+                Player player = Player.Get(((CommandSender)sender).SenderId);
+                response = "成为SCP035!";
+                bool flag6 = !UserRecord.ELVALINPlugin.CheckAdmin(player.UserId, ref response);
                 if (flag6)
                 {
                     result = false;
@@ -47,20 +47,19 @@ namespace IXLABEX
                 else
                 {
                     bool flag7 = arguments.Count >= 2;
-                    if (flag7 && int.TryParse(arguments.Array[1], out int num2))
+                    if (flag7 && int.TryParse(arguments.Array[1], out int id))
                     {
-                        string item = arguments.Array[2];
                         foreach (GameObject gameObject in PlayerManager.players)
                         {
                             bool flag8 = gameObject == null;
                             if (!flag8)
                             {
-                                Player player = Player.Get(gameObject);
-                                bool flag9 = player.Id == num2;
+                                Player target = Player.Get(gameObject);
+                                bool flag9 = target.Id == id;
                                 if (flag9)
                                 {
-                                    Scp035.Instance.CreateScp035(player);
-                                    response = string.Format("已变为SCP035！", new object[0]);
+                                    Scp035.Instance.CreateScp035(target);
+                                    response = "已变为SCP035！";
                                     return true;
                                 }
                             }

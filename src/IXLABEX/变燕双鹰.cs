@@ -64,7 +64,7 @@ namespace IXLABEX
                     }
                     else
                     {
-                        燕双鹰._燕双鹰.CreateScp2Eagle(player);
+                        燕双鹰.Instance.CreateScp2Eagle(player);
                         response = string.Format("燕双鹰变身完成！", new object[0]);
                         result = true;
                     }

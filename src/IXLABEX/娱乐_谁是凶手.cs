@@ -2,7 +2,6 @@ using CommandSystem;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static IXLABEX.谁是凶手;
 
 namespace IXLABEX
 {
@@ -33,13 +32,13 @@ namespace IXLABEX
             }
 
 
-            if (_谁是凶手.Runing)
+            if (谁是凶手.Instance.Running)
             {
                 response = "谁是凶手正在运行!";
                 return false;
             }
 
-            _谁是凶手.Runing = true;
+            谁是凶手.Instance.Running = true;
 
             response = "已开启120秒后的谁是凶手游戏，5分钟后狙击随机2个玩家。";
 

@@ -37,19 +37,19 @@ namespace IXLABEX
             if (arguments.Count >= 2 && int.TryParse(arguments.Array[1], out int id))
             {
 
-                string tusu = arguments.Array[2];
+                string value = arguments.Array[2];
 
-                foreach (var p11 in PlayerManager.players)
+                foreach (var gameObject in PlayerManager.players)
                 {
-                    if (p11 == null) continue;
+                    if (gameObject == null) continue;
 
-                    Exiled.API.Features.Player player1 = Exiled.API.Features.Player.Get(p11);
+                    Exiled.API.Features.Player player1 = Exiled.API.Features.Player.Get(gameObject);
 
                     //如果是这个玩家
                     if (player1.Id == id)
                     {
                         //设置彩色权限
-                        bool state = tusu.ToLower() == "true";
+                        bool state = value.ToLower() == "true";
                         UserRecord.SetMoreColor(player1.UserId, state);
                         //返回信息
                         response = "玩家id:" + player1.Nickname + " 设置彩色权限为 " + (state ? "启用" : "关闭");

@@ -18,7 +18,7 @@ namespace IXLABEX
 
 		private int elvalin_Count;
 
-		public static 燕双鹰 _燕双鹰 = new 燕双鹰();
+		public static 燕双鹰 Instance = new 燕双鹰();
 
 		public void ResetScp2Eagle()
 		{
@@ -173,7 +173,7 @@ namespace IXLABEX
 				bool flag2 = SCP_Role.IsRole(ev.Target.UserId, SCP_Role.RoleName.燕双鹰);
 				if (flag2)
 				{
-					乔碧萝.Instance.Setrank_new(string.Empty, string.Empty, ev.Target);
+					乔碧萝.Instance.SetRank(string.Empty, string.Empty, ev.Target);
 					Map.Broadcast(5, "<color=#2959FF>伟大的战斗<color=#2959FF>双鹰</color>死在了这里</color>", Broadcast.BroadcastFlags.Normal, false);
 					bool flag3 = elvalin_Count < 2;
 					if (flag3)
@@ -197,19 +197,19 @@ namespace IXLABEX
 					if (flag4)
 					{
 						ev.IsAllowed = false;
-						bool flag5 = GetMHID(ev.Player.CurrentItem).Ammo != GetMHID(ev.Player.CurrentItem).MaxAmmo;
+						bool flag5 = GetFirearm(ev.Player.CurrentItem).Ammo != GetFirearm(ev.Player.CurrentItem).MaxAmmo;
 						bool flag6 = flag5;
 						if (flag6)
 						{
 							ev.Player.Connection.Send(new InventorySystem.Items.Firearms.BasicMessages.RequestMessage(ev.Firearm.Serial, InventorySystem.Items.Firearms.BasicMessages.RequestType.Reload), 0);
-							GetMHID(ev.Player.CurrentItem).Ammo = GetMHID(ev.Player.CurrentItem).MaxAmmo;
+							GetFirearm(ev.Player.CurrentItem).Ammo = GetFirearm(ev.Player.CurrentItem).MaxAmmo;
 						}
 					}
 				}
 			}
 		}
 
-		private Firearm GetMHID(Item item)
+		private Firearm GetFirearm(Item item)
 		{
 			return item as Firearm;
 		}

@@ -39,14 +39,14 @@ namespace IXLABEX
 			}
 		}
 
-		public void Dying(DyingEventArgs evv)
+		public void Dying(DyingEventArgs ev)
 		{
-			UserRecord userRecord = UserRecord.UserRecordList.Find((UserRecord r) => r.UserID == evv.Killer?.UserId);
+			UserRecord userRecord = UserRecord.UserRecordList.Find((UserRecord r) => r.UserID == ev.Killer?.UserId);
 			bool flag = userRecord != null;
 			if (flag)
 			{
 				userRecord.JF += 10;
-				bool flag2 = evv.Target.Role.Team == Team.SCP;
+				bool flag2 = ev.Target.Role.Team == Team.SCP;
 				if (flag2)
 				{
 					userRecord.JF += 15;

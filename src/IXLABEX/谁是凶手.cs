@@ -10,55 +10,55 @@ namespace IXLABEX
 {
     public class 谁是凶手
     {
-        public static 谁是凶手 _谁是凶手 = new 谁是凶手();
-        public bool Runing = false;
+        public static 谁是凶手 Instance = new 谁是凶手();
+        public bool Running = false;
         private bool isFriendlyFire = Exiled.API.Features.Server.FriendlyFire;
-        private List<Player> ZB = new List<Player>();
-        private List<Player> QJZW = new List<Player>();
-        private List<Player> GBZ = new List<Player>();
-        private bool qcxz { get; set; } = false;
+        private List<Player> 守卫 = new List<Player>();
+        private List<Player> 无间道 = new List<Player>();
+        private List<Player> 保护者 = new List<Player>();
+        private bool enable { get; set; } = false;
         private int Number = 0;
-        private IEnumerator<float> MM()
+        private IEnumerator<float> WaitForWinner()
         {
-            bool su = true;
+            bool noWinner = true;
             while (Round.IsStarted)
             {
-                if (ZB.Count <= 0)
+                if (守卫.Count <= 0)
                 {
                     Map.Broadcast(5, "ClassD阵营全部死亡：守卫失败.");
-                    su = false;
+                    noWinner = false;
                 }
-                else if (QJZW.Count <= 0)
+                else if (无间道.Count <= 0)
                 {
                     Map.Broadcast(5, "Scp173阵营全部死亡：ClassD失败.");
-                    su = false;
+                    noWinner = false;
                 }
                 yield return Timing.WaitForSeconds(1f);
-                if (!su)
+                if (!noWinner)
                     break;
             }
             Timing.CallDelayed(3, () =>
             {
-                List<Player> WSJ = new List<Player>();
+                List<Player> winners = new List<Player>();
                 foreach (Player p in Player.List)
-                    if (QJZW.Contains(p) || ZB.Contains(p))
-                        WSJ.Add(p);
-                Map.Broadcast(5, $"{string.Join(" , ", WSJ.Select(x => x.Nickname))}胜利 :*_*:恭喜胜利玩家赢得金钱.");
+                    if (无间道.Contains(p) || 守卫.Contains(p))
+                        winners.Add(p);
+                Map.Broadcast(5, $"{string.Join(" , ", winners.Select(x => x.Nickname))}胜利 :*_*:恭喜胜利玩家赢得金钱.");
                 Round.IsLocked = false;
                 RoundEnded(null);
                 Timing.CallDelayed(8, () =>
                 {
-                    foreach (ELVALIN a in new List<ELVALIN>(ELVALIN.YZHplugin.ELVALIN_List))
-                        ELVALIN_Commands.测试(a, out string xiaoshi);
+                    foreach (ELVALIN entry in new List<ELVALIN>(ELVALIN.YZHplugin.ELVALIN_List))
+                        ELVALIN_Commands.测试(entry, out _);
                 });
             });
         }
         public void Register(ELVALIN_Config Config)
         {
-            qcxz = Config.娱乐_谁是凶手;
-            if (qcxz)
+            enable = Config.娱乐_谁是凶手;
+            if (enable)
             {
-                Exiled.Events.Handlers.Server.RoundStarted += Qk;
+                Exiled.Events.Handlers.Server.RoundStarted += RoundStarted;
                 Exiled.Events.Handlers.Server.RoundEnded += RoundEnded;
                 Exiled.Events.Handlers.Player.Dying += OnPlayerDying;
                 Exiled.Events.Handlers.Player.Hurting += OnPlayerHurting;
@@ -69,9 +69,9 @@ namespace IXLABEX
         }
         public void UnRegister()
         {
-            if (qcxz)
+            if (enable)
             {
-                Exiled.Events.Handlers.Server.RoundStarted -= Qk;
+                Exiled.Events.Handlers.Server.RoundStarted -= RoundStarted;
                 Exiled.Events.Handlers.Server.RoundEnded -= RoundEnded;
                 Exiled.Events.Handlers.Player.Dying -= OnPlayerDying;
                 Exiled.Events.Handlers.Player.Hurting -= OnPlayerHurting;
@@ -80,31 +80,31 @@ namespace IXLABEX
                 Exiled.Events.Handlers.Player.Escaping -= PlayerEscaping;
             }
         }
-        private IEnumerator<float> TheCode()
+        private IEnumerator<float> DoAssignRoles()
         {
-            Timing.CallDelayed(2, () => LB());
+            Timing.CallDelayed(2, () => AssignRoles());
             yield return Timing.WaitForSeconds(1);
         }
-        private void Qk()
+        private void RoundStarted()
         {
-            if (!Runing || Player.List.Count() < 5) return;
+            if (!Running || Player.List.Count() < 5) return;
             Round.IsLocked = true;
             Server.FriendlyFire = true;
             Map.Broadcast(3, $"[谁是凶手] : 正在随机角色请等待.");
-            GBZ.Clear();
-            QJZW.Clear();
-            ZB.Clear();
-            var MoveCoroutine = Timing.RunCoroutine(TheCode());
-            Timing.CallDelayed(5, () => Timing.KillCoroutines(MoveCoroutine));
+            保护者.Clear();
+            无间道.Clear();
+            守卫.Clear();
+            var assignCoroutine = Timing.RunCoroutine(DoAssignRoles());
+            Timing.CallDelayed(5, () => Timing.KillCoroutines(assignCoroutine));
         }
-        private void RoundEnded(RoundEndedEventArgs b)
+        private void RoundEnded(RoundEndedEventArgs ev)
         {
-            if (!Runing)
+            if (!Running)
                 return;
             Exiled.Events.Handlers.Player.Spawning -= OnPlayerSpawning;
-            Runing = false;
+            Running = false;
             Server.FriendlyFire = isFriendlyFire;
-            if (b != null)
+            if (ev != null)
                 Map.Broadcast(3, $"[谁是凶手] : Classd阵营胜利.");
             foreach (Player p in Player.List)
                 if (p.SessionVariables.ContainsKey("谁是凶手"))
@@ -112,7 +112,7 @@ namespace IXLABEX
         }
         private void OnPlayerHurting(HurtingEventArgs ev)
         {
-            if (!Runing)
+            if (!Running)
                 return;
             if (ev.Attacker == null || ev.Attacker.IsHost || ev.Target == null || ev.Target.IsHost)
                 return;
@@ -127,70 +127,70 @@ namespace IXLABEX
             }
             else
             {
-                string shaoshi = attacker.SessionVariables["谁是凶手"].ToString();
-                string shashou = target.SessionVariables["谁是凶手"].ToString();
-                if (shaoshi == shashou)
+                string attackerSide = attacker.SessionVariables["谁是凶手"].ToString();
+                string targetSide = target.SessionVariables["谁是凶手"].ToString();
+                if (attackerSide == targetSide)
                 {
                     ev.Amount = 0;
                     ev.IsAllowed = false;
                 }
             }
         }
-        private void OnPlayerDying(DyingEventArgs b)
+        private void OnPlayerDying(DyingEventArgs ev)
         {
-            if (!Runing)
+            if (!Running)
                 return;
             try
             {
-                if (b.Target != null && !b.Target.IsHost)
+                if (ev.Target != null && !ev.Target.IsHost)
                 {
-                    Player my = b.Target;
-                    if (my.SessionVariables.ContainsKey("谁是凶手"))
+                    Player player = ev.Target;
+                    if (player.SessionVariables.ContainsKey("谁是凶手"))
                     {
-                        switch (my.SessionVariables["谁是凶手"].ToString())
+                        switch (player.SessionVariables["谁是凶手"].ToString())
                         {
                             case "守卫":
-                                谁是凶手._谁是凶手.ZB.Remove(my);
+                                谁是凶手.Instance.守卫.Remove(player);
                                 break;
                             case "无间道":
-                                谁是凶手._谁是凶手.QJZW.Remove(my);
+                                谁是凶手.Instance.无间道.Remove(player);
                                 break;
                             case "保护者":
-                                谁是凶手._谁是凶手.GBZ.Remove(my);
+                                谁是凶手.Instance.保护者.Remove(player);
                                 break;
                         }
-                        my.SessionVariables.Remove("谁是凶手");
-                        UserRecord user = UserRecord.UserRecordList.Find((_1) => _1.UserID == my.UserId);
+                        player.SessionVariables.Remove("谁是凶手");
+                        UserRecord user = UserRecord.UserRecordList.Find((r) => r.UserID == player.UserId);
                         if (user != null)
-                            my.DisplayNickname = $"[Lv.{user.Level}]{my.Nickname}";
+                            player.DisplayNickname = $"[Lv.{user.Level}]{player.Nickname}";
                     }
 
                 }
             }
             catch { }
         }
-        private void OnPlayerDryFiringWeapon(DryfiringWeaponEventArgs b)
+        private void OnPlayerDryFiringWeapon(DryfiringWeaponEventArgs ev)
         {
-            if (!Runing)
+            if (!Running)
                 return;
-            Player my = b.Player;
-            if (my.SessionVariables.ContainsKey("谁是凶手"))
+            Player player = ev.Player;
+            if (player.SessionVariables.ContainsKey("谁是凶手"))
             {
-                string shenfen = my.SessionVariables["谁是凶手"].ToString();
+                string shenfen = player.SessionVariables["谁是凶手"].ToString();
                 if (shenfen == "守卫" || shenfen == "保护者")
                 {
-                    if (b.Firearm.Ammo < 30) b.Firearm.Ammo = 30;
+                    if (ev.Firearm.Ammo < 30) ev.Firearm.Ammo = 30;
                 }
             }
         }
         public void ReloadingWeapon(ReloadingWeaponEventArgs ev)
         {
-            if (!Runing)
+            if (!Running)
                 return;
-            Player my = ev.Player;
-            if (my.SessionVariables.ContainsKey("谁是凶手"))
+            Player player = ev.Player;
+            if (player.SessionVariables.ContainsKey("谁是凶手"))
             {
-                string shenfen = my.SessionVariables["谁是凶手"].ToString();
+                string shenfen = player.SessionVariables["谁是凶手"].ToString();
                 if (shenfen == "守卫" || shenfen == "保护者")
                 {
                     if (ev.Firearm.Ammo < 30) ev.Firearm.Ammo = 30;
@@ -199,39 +199,39 @@ namespace IXLABEX
         }
         public void PlayerEscaping(EscapingEventArgs ev)
         {
-            if (!Runing)
+            if (!Running)
                 return;
-            Player my = ev.Player;
-            if (my.SessionVariables.ContainsKey("谁是凶手"))
+            Player player = ev.Player;
+            if (player.SessionVariables.ContainsKey("谁是凶手"))
             {
-                string shenfen = my.SessionVariables["谁是凶手"].ToString();
+                string shenfen = player.SessionVariables["谁是凶手"].ToString();
                 if (shenfen == "守卫")
                 {
-                    my.Broadcast(5, "队友逃跑无效！");
+                    player.Broadcast(5, "队友逃跑无效！");
                     ev.IsAllowed = false;
                 }
                 else
                 {
-                    my.SessionVariables.Remove("谁是凶手");
-                    UserRecord user = UserRecord.UserRecordList.Find((_1) => _1.UserID == my.UserId);
+                    player.SessionVariables.Remove("谁是凶手");
+                    UserRecord user = UserRecord.UserRecordList.Find((r) => r.UserID == player.UserId);
                     if (user != null)
-                        my.DisplayNickname = $"[Lv.{user.Level}]{my.Nickname}";
+                        player.DisplayNickname = $"[Lv.{user.Level}]{player.Nickname}";
                 }
             }
         }
-        private void OnPlayerSpawning(SpawningEventArgs b)
+        private void OnPlayerSpawning(SpawningEventArgs ev)
         {
-            if (!Runing)
+            if (!Running)
                 return;
             Number++;
-            b.Player.Broadcast(5, $"[谁是凶手] : Scp173阵营胜利");
-            if (b.Player.Role.Team == Team.CHI)
-                b.Player.DisplayNickname = $"SCP : {Number}";
-            else if (b.Player.Role.Team == Team.MTF)
-                b.Player.DisplayNickname = $"SCP : {Number}";
+            ev.Player.Broadcast(5, $"[谁是凶手] : Scp173阵营胜利");
+            if (ev.Player.Role.Team == Team.CHI)
+                ev.Player.DisplayNickname = $"SCP : {Number}";
+            else if (ev.Player.Role.Team == Team.MTF)
+                ev.Player.DisplayNickname = $"SCP : {Number}";
 
         }
-        private void LB()
+        private void AssignRoles()
         {
             int XH = 0;
             foreach (Player p in Player.List)
@@ -245,34 +245,34 @@ namespace IXLABEX
                         p.SetRole(RoleType.ClassD);
                         p.SessionVariables.Add("谁是凶手", "守卫");
                         p.AddItem(ItemType.GunAK);
-                        ZB.Add(p);
+                        守卫.Add(p);
                         XH++;
                         p.DisplayNickname = $"无间道{XH.ToString()}";
                         break;
                     case Team.MTF:
                         p.Broadcast(5, "<color=BLUE>你的阵营为保护者 杀死所有守卫.</color>");
                         p.SessionVariables.Add("谁是凶手", "保护者");
-                        GBZ.Add(p);
-                        p.DisplayNickname = $"保护者{GBZ.Count.ToString()}";
+                        保护者.Add(p);
+                        p.DisplayNickname = $"保护者{保护者.Count.ToString()}";
                         break;
                     case Team.RSC:
                         p.Broadcast(5, "<color=#ff0000>你的阵营为scp 杀死全部守卫.</color>");
                         p.SessionVariables.Add("谁是凶手", "无间道");
                         p.SetRole(RoleType.ClassD);
-                        QJZW.Add(p);
+                        无间道.Add(p);
                         XH++;
                         p.DisplayNickname = $"无间道{XH.ToString()}";
                         break;
                     case Team.CDP:
                         p.Broadcast(5, "<color=#ff0000>你的阵营为scp 杀死全部守卫.</color>");
                         p.SessionVariables.Add("谁是凶手", "无间道");
-                        QJZW.Add(p);
+                        无间道.Add(p);
                         XH++;
                         p.DisplayNickname = $"无间道{XH.ToString()}";
                         break;
                 }
             }      
-            Timing.RunCoroutine(MM());
+            Timing.RunCoroutine(WaitForWinner());
             Exiled.Events.Handlers.Player.Spawning += OnPlayerSpawning;
         }
     }

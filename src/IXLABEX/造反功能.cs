@@ -29,36 +29,36 @@ namespace IXLABEX
                 response = "未开启功能";
                 return false;
             }
-            Player yaozjiao = Player.Get((sender as CommandSender).SenderId);
-            if (yaozjiao == null || yaozjiao.IsHost)
+            Player caller = Player.Get((sender as CommandSender).SenderId);
+            if (caller == null || caller.IsHost)
             {
                 response = "你在干嘛?";
                 return false;
             }
-            if (yaozjiao.IsScp)
+            if (caller.IsScp)
             {
                 response = "你已经是scp了.";
                 return false;
             }
-            if (yaozjiao.Role == RoleType.ClassD || yaozjiao.Role == RoleType.Scientist)
+            if (caller.Role == RoleType.ClassD || caller.Role == RoleType.Scientist)
             {
-                if (yaozjiao.SessionVariables.ContainsKey("MiGong.造反"))
-                    yaozjiao.SessionVariables.Remove("MiGong.造反");
-                yaozjiao.SessionVariables.Add("MiGong.造反", null);
-                Functions.Broadcast($"[叛变] : {Functions.RoleNameToChinese((RoleType)yaozjiao.Role)} {yaozjiao.Nickname} 已经变成邪恶scp...\n造成伤害提示.", 3, false);
+                if (caller.SessionVariables.ContainsKey("MiGong.造反"))
+                    caller.SessionVariables.Remove("MiGong.造反");
+                caller.SessionVariables.Add("MiGong.造反", null);
+                Functions.Broadcast($"[叛变] : {Functions.RoleNameToChinese((RoleType)caller.Role)} {caller.Nickname} 已经变成邪恶scp...\n造成伤害提示.", 3, false);
                 response = "你已叛变...";
                 return true;
             }
-            if (yaozjiao.SessionVariables.ContainsKey("MiGong.造反"))
-                yaozjiao.SessionVariables.Remove("MiGong.造反");
-            string gg = string.Empty;
+            if (caller.SessionVariables.ContainsKey("MiGong.造反"))
+                caller.SessionVariables.Remove("MiGong.造反");
+            string rebels = string.Empty;
             foreach (Player player in Player.List)
                 if (player.Role != RoleType.Spectator)
                     if (player.SessionVariables.ContainsKey("MiGong.造反"))
-                        gg = $"{gg}  {player.Nickname}";
-            if (gg == string.Empty)
-                gg = "无";
-            response = $"当前叛变: {gg}";
+                        rebels = $"{rebels}  {player.Nickname}";
+            if (rebels == string.Empty)
+                rebels = "无";
+            response = $"当前叛变: {rebels}";
             return true;
         }
     }
@@ -71,33 +71,33 @@ namespace IXLABEX
 
         public void Hurting(Exiled.Events.EventArgs.HurtingEventArgs ev)////造反功能
         {
-            Player sangzhe = ev.Target;
-            Player shabiao = ev.Attacker;
-            if (sangzhe == null || shabiao == null)
+            Player target = ev.Target;
+            Player attacker = ev.Attacker;
+            if (target == null || attacker == null)
                 return;
 
-            if (sangzhe.SessionVariables.ContainsKey("MiGong.造反"))
+            if (target.SessionVariables.ContainsKey("MiGong.造反"))
             {
                 if (Round.ElapsedTime.TotalMinutes >= 10)
                 {
-                    sangzhe.SessionVariables.Remove("MiGong.造反");
+                    target.SessionVariables.Remove("MiGong.造反");
                 }
-                else if (!shabiao.IsScp)
+                else if (!attacker.IsScp)
                 {
-                    shabiao.ShowHint("你不能伤害一个\n<color=red> 反叛的好人</color>", 0.5f);
+                    attacker.ShowHint("你不能伤害一个\n<color=red> 反叛的好人</color>", 0.5f);
                     ev.Amount = 1;
                     return;
                 }
             }
-            if (shabiao.SessionVariables.ContainsKey("MiGong.造反"))
+            if (attacker.SessionVariables.ContainsKey("MiGong.造反"))
             {
                 if (Round.ElapsedTime.TotalMinutes >= 10)
                 {
-                    shabiao.SessionVariables.Remove("MiGong.造反");
+                    attacker.SessionVariables.Remove("MiGong.造反");
                 }
-                else if (!sangzhe.IsScp)
+                else if (!target.IsScp)
                 {
-                    shabiao.ShowHint("你不能伤害好人.", 1);
+                    attacker.ShowHint("你不能伤害好人.", 1);
                     ev.Amount = 1;
                 }
             }
@@ -179,8 +179,8 @@ namespace IXLABEX
 
         public bool Execute(ArraySegment<string> arguments, ICommandSender sender, out string response)
         {
-            Player yaozjiao2 = Player.Get((sender as CommandSender).SenderId);
-            if (yaozjiao2 == null || yaozjiao2.IsHost)
+            Player rider = Player.Get((sender as CommandSender).SenderId);
+            if (rider == null || rider.IsHost)
             {
                 response = "你在干嘛?";
                 return false;
@@ -192,25 +192,25 @@ namespace IXLABEX
             }
             if (乔碧萝.Instance.hasQblTarget)
             {
-                if (乔碧萝.Instance.QblTarget == null || 乔碧萝.Instance.QblTarget == yaozjiao2)
+                if (乔碧萝.Instance.QblTarget == null || 乔碧萝.Instance.QblTarget == rider)
                 {
                     乔碧萝.Instance.hasQblTarget = false;
                 }
             }
-            else if (Vector3.Distance(乔碧萝.Instance.QblSourcePlayer.Position, yaozjiao2.Position) <= 4)
+            else if (Vector3.Distance(乔碧萝.Instance.QblSourcePlayer.Position, rider.Position) <= 4)
             {
-                Map.Broadcast(5, $"{yaozjiao2.Nickname} : 骑上啦～乔碧萝! 80秒后自动结束.");
-                乔碧萝.Instance.QblTarget = yaozjiao2;
+                Map.Broadcast(5, $"{rider.Nickname} : 骑上啦～乔碧萝! 80秒后自动结束.");
+                乔碧萝.Instance.QblTarget = rider;
                 乔碧萝.Instance.hasQblTarget = true;
-                foreach (CoroutineHandle handle in 乔碧萝.Instance.Coroutines3)
+                foreach (CoroutineHandle handle in 乔碧萝.Instance.Coroutines)
                 {
                     Timing.KillCoroutines(new CoroutineHandle[]
                     {
                 handle
                     });
                 }
-                乔碧萝.Instance.Coroutines3.Clear();
-                乔碧萝.Instance.Coroutines3.Add(Timing.RunCoroutine(乔碧萝.Instance.SecondCounter3(), Segment.Update));
+                乔碧萝.Instance.Coroutines.Clear();
+                乔碧萝.Instance.Coroutines.Add(Timing.RunCoroutine(乔碧萝.Instance.RideQbl(), Segment.Update));
             }
             else
             {

@@ -210,8 +210,8 @@ namespace IXLABEX.Tests
         public void WhoIsTheMurdererDamageAmmoAndEscapeRules()
         {
             TestHost.Reset(c => c.娱乐_谁是凶手 = true);
-            谁是凶手._谁是凶手.Register(UserRecord.ELVALINPlugin.Config);
-            谁是凶手._谁是凶手.Runing = true;
+            谁是凶手.Instance.Register(UserRecord.ELVALINPlugin.Config);
+            谁是凶手.Instance.Running = true;
             Player guard = TestHost.Join(), mate = TestHost.Join(), murderer = TestHost.Join(), outsider = TestHost.Join();
             guard.SessionVariables["谁是凶手"] = mate.SessionVariables["谁是凶手"] = "守卫";
             murderer.SessionVariables["谁是凶手"] = "无间道";
@@ -233,7 +233,7 @@ namespace IXLABEX.Tests
             PlayerEvents.OnEscaping(escaping = new EscapingEventArgs(murderer));
             Assert.True(escaping.IsAllowed);
             Assert.Equal("[Lv.4]" + murderer.Nickname, murderer.DisplayNickname);
-            谁是凶手._谁是凶手.Runing = false;
+            谁是凶手.Instance.Running = false;
         }
 
         [Fact]

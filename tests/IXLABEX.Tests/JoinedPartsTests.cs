@@ -83,7 +83,7 @@ namespace IXLABEX.Tests
         public void WhoIsTheMurdererAssignsSidesEndsWhenASideDiesOutAndClearsTheList()
         {
             TestHost.Reset(c => c.娱乐_谁是凶手 = true);
-            谁是凶手._谁是凶手.Register(UserRecord.ELVALINPlugin.Config);
+            谁是凶手.Instance.Register(UserRecord.ELVALINPlugin.Config);
             Player guard = TestHost.Join(RoleType.Scp173), mtf = TestHost.Join(RoleType.NtfPrivate), scientist = TestHost.Join(RoleType.Scientist);
             Assert.False(TestHost.Run(guard, out _, "game"));
             Player[] classD = TestHost.Join(2);
@@ -98,7 +98,7 @@ namespace IXLABEX.Tests
             Assert.All(classD.Append(scientist), p => Assert.Equal("无间道", p.SessionVariables["谁是凶手"]));
 
             guard.Kill("test");
-            Assert.True(TestHost.WaitFor(() => !谁是凶手._谁是凶手.Runing, 6));
+            Assert.True(TestHost.WaitFor(() => !谁是凶手.Instance.Running, 6));
             Assert.Contains(mtf.Broadcasts, b => b.StartsWith("ClassD阵营全部死亡"));
             Assert.Equal(string.Join(" , ", classD.Prepend(scientist).Select(p => p.Nickname)) + "胜利 :*_*:恭喜胜利玩家赢得金钱.", mtf.LastBroadcast());
             Assert.Equal((friendlyFire, false), (Server.FriendlyFire, Round.IsLocked));
@@ -133,7 +133,7 @@ namespace IXLABEX.Tests
             Assert.False(stopping.IsAllowed);
 
             Round.EndRound();
-            Assert.True(TestHost.WaitFor(() => !花生危机._花生危机.Running, 45));
+            Assert.True(TestHost.WaitFor(() => !花生危机.Instance.Running, 45));
             Assert.Contains("<i><b>检查胜利条件</b></i>", player.Broadcasts);
             stopping = new StoppingEventArgs(player);
             WarheadEvents.OnStopping(stopping);

@@ -28,7 +28,7 @@ namespace IXLABEX.Tests
         public void MtfWaveBrings燕双鹰NotWhileOneLivesAtMostTwiceARound()
         {
             TestHost.Reset(c => { c.启用燕双鹰 = true; c.燕双鹰数量 = 1; });
-            燕双鹰._燕双鹰.Register(UserRecord.ELVALINPlugin.Config);
+            燕双鹰.Instance.Register(UserRecord.ELVALINPlugin.Config);
             ServerEvents.OnWaitingForPlayers();
             Player[] players = TestHost.Join(6, RoleType.Spectator);
             Player[] Wave(SpawnableTeamType team)
@@ -45,16 +45,16 @@ namespace IXLABEX.Tests
             Assert.Equal(RoleType.NtfCaptain, second.Role.Type);
             second.Kill("test");
             Assert.Empty(Wave(SpawnableTeamType.NineTailedFox));
-            燕双鹰._燕双鹰.UnRegister();
+            燕双鹰.Instance.UnRegister();
         }
 
         [Fact]
         public void 燕双鹰DamageRulesPickupsAndDeath()
         {
             TestHost.Reset(c => c.启用燕双鹰 = true);
-            燕双鹰._燕双鹰.Register(UserRecord.ELVALINPlugin.Config);
+            燕双鹰.Instance.Register(UserRecord.ELVALINPlugin.Config);
             Player eagle = TestHost.Join(), scp = TestHost.Join(RoleType.Scp049), classD = TestHost.Join();
-            燕双鹰._燕双鹰.CreateScp2Eagle(eagle);
+            燕双鹰.Instance.CreateScp2Eagle(eagle);
             Assert.Equal(50f, TestHost.Hurt(scp, eagle, 120f));
             Assert.Equal(90f, scp.Health);
             Assert.Equal(30f, TestHost.Hurt(classD, eagle, 100f), 3);
@@ -71,14 +71,14 @@ namespace IXLABEX.Tests
             eagle.Kill("test");
             Assert.Equal(string.Empty, eagle.RankName);
             Assert.Contains("死在了这里", classD.LastBroadcast());
-            燕双鹰._燕双鹰.UnRegister();
+            燕双鹰.Instance.UnRegister();
         }
 
         [Fact]
         public void Guard保安队长SurvivesFirstDeathAndLosesRankAtTheSecond()
         {
             TestHost.Reset(c => c.IsGuard = true);
-            保安队长.sCP_Guard.Register(UserRecord.ELVALINPlugin.Config);
+            保安队长.Instance.Register(UserRecord.ELVALINPlugin.Config);
             ServerEvents.OnWaitingForPlayers();
             Player[] players = TestHost.Join(10);
             Round.Start();
@@ -94,8 +94,8 @@ namespace IXLABEX.Tests
             guard.RankName = "保安队长";
             guard.Kill("test");
             Assert.Equal((RoleType.Spectator, ""), (guard.Role.Type, guard.RankName));
-            Assert.True(保安队长.sCP_Guard.CreateGuard(players.First(p => p != guard)));
-            保安队长.sCP_Guard.UnRegister();
+            Assert.True(保安队长.Instance.CreateGuard(players.First(p => p != guard)));
+            保安队长.Instance.UnRegister();
         }
 
         [Fact]
@@ -132,7 +132,7 @@ namespace IXLABEX.Tests
         public void RoundStartMakesAClassDScp1048AndDeathUndoesIt()
         {
             TestHost.Reset(c => c.启用SCP1048 = true);
-            SCP1048_A._Scp1048.Register();
+            SCP1048_A.Instance.Register();
             Player scientist = TestHost.Join(RoleType.Scientist), classD = TestHost.Join();
             Round.Start();
             Assert.Equal("SCP-1048-A", classD.RankName);
@@ -140,7 +140,7 @@ namespace IXLABEX.Tests
             Assert.Equal(string.Empty, scientist.RankName);
             classD.Kill("test");
             Assert.Equal((1f, ""), (classD.GameObject.transform.localScale.y, classD.RankName));
-            SCP1048_A._Scp1048.UnRegister();
+            SCP1048_A.Instance.UnRegister();
         }
     }
 }

@@ -41,7 +41,7 @@ namespace IXLABEX.命令
             //如果提供了玩家id进行操作
             if (arguments.Count >= 2 && int.TryParse(arguments.Array[1], out int id))
             {
-                string tusu = arguments.Array[2];
+                string rankName = arguments.Array[2];
                 foreach (var player1 in Exiled.API.Features.Player.List)
                 {
 
@@ -50,8 +50,8 @@ namespace IXLABEX.命令
                     if (player1.Id == id)
                     {
                         //修改玩家称号
-                        player1.RankName = tusu;
-                        Exiled.API.Features.Map.Broadcast(10, $"玩家 {player1.Nickname} 的称号被设置为{ tusu}");
+                        player1.RankName = rankName;
+                        Exiled.API.Features.Map.Broadcast(10, $"玩家 {player1.Nickname} 的称号被设置为{ rankName}");
                         //返回信息
                         response = "已设置!";
                         return true;

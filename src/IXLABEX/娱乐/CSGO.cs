@@ -50,16 +50,16 @@ namespace IXLABEX.娱乐
         //死斗
         private void MainCSGO()
         {
-            Log(6, "游戏天启", 3);
+            Manage(6, "游戏天启", 3);
             Map.Broadcast(3, "O-5-CSGO计划启动");
             Thread.Sleep(4000);
             Map.Broadcast(3, "<i><b>启动比赛进程</b></i>");
-            Log(5, null, 3);
+            Manage(5, null, 3);
             Thread.Sleep(1000);
 
             try
             {
-                Log(7, null, 3);
+                Manage(7, null, 3);
 
 
                 Map.Broadcast(3, "比赛即将开始<b><i>CSGO托管开始,CSGO死斗</i></b>\n...");
@@ -103,13 +103,13 @@ namespace IXLABEX.娱乐
             }
             catch (Exception e)
             {
-                Log(6, e.Message, 3);
+                Manage(6, e.Message, 3);
             }
             finally
             {
                 IsCSGO = false;
-                Log(3, null, 3);
-                Log(6, "游戏结束", 3);
+                Manage(3, null, 3);
+                Manage(6, "游戏结束", 3);
             }
         }
 
@@ -120,7 +120,7 @@ namespace IXLABEX.娱乐
         /// <param name="order">指令</param>
         /// <param name="extend">额外信息</param>
         /// <param name="time">广播带的时间（秒）</param>
-        private void Log(int order, string extend, ushort time)
+        private void Manage(int order, string extend, ushort time)
         {
             try
             {

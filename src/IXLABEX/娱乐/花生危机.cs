@@ -13,7 +13,7 @@ namespace IXLABEX.娱乐
 
     public class 花生危机
     {
-        public static 花生危机 _花生危机 = new 花生危机();
+        public static 花生危机 Instance = new 花生危机();
 
         bool IsZBVS = false;
 
@@ -40,20 +40,20 @@ namespace IXLABEX.娱乐
         //本轮对战
         private void MainZBVS()
         {
-            Log(6, "三秒后开始本次比赛", 3);
+            Manage(6, "三秒后开始本次比赛", 3);
             Map.Broadcast(3, "比赛开始 - 90秒后散布剧毒");
             Thread.Sleep(4000);
             Map.Broadcast(3, "选手 <i><b>SCP-049</b></i>(圣骑士) 对战 SCP-528(花生骑士)");
-            Log(5, null, 3);
+            Manage(5, null, 3);
             Thread.Sleep(1000);
 
             try
             {
-                Log(1, null, 3);
+                Manage(1, null, 3);
 
                 Map.Broadcast(3, "<i><b>散布剧毒</b></i>(90秒倒计时)");
                 Thread.Sleep(30000);
-                Log(4, null, 3);
+                Manage(4, null, 3);
                 Map.Broadcast(3, "<i><b>散布剧毒</b></i>(60秒倒计时)");
                 int time = 0;
 
@@ -79,11 +79,11 @@ namespace IXLABEX.娱乐
 
                     if (Warhead.IsDetonated) { Thread.Sleep(1000); break; }
 
-                    if (time > (60 * 2)) Log(9, null, 3);
+                    if (time > (60 * 2)) Manage(9, null, 3);
                 }
                 Map.Broadcast(3, "游戏开始,检查胜利条件");
                 Thread.Sleep(1000);
-                Log(2, null, 3);
+                Manage(2, null, 3);
                 Map.Broadcast(3, "<i><b>检查胜利条件</b></i>");
                 Thread.Sleep(5000);
 
@@ -113,14 +113,14 @@ namespace IXLABEX.娱乐
             }
             catch (System.Exception e)
             {
-                Log(6, e.Message, 3);
+                Manage(6, e.Message, 3);
             }
             finally
             {
                 IsZBVS = false;
                 UnRegister();
-                Log(6, "游戏结束", 3);
-                Log(3, null, 3);
+                Manage(6, "游戏结束", 3);
+                Manage(3, null, 3);
             }
         }
 
@@ -141,10 +141,10 @@ namespace IXLABEX.娱乐
             yield return Timing.WaitForSeconds(1);
         }
 
-        public void Stopping(StoppingEventArgs Ev)
+        public void Stopping(StoppingEventArgs ev)
         {
-            Ev.Player.ShowHint("因为SCP-049居心叵测，不听圣骑士指令\n导致无人能够激活核弹...", 3);
-            Ev.IsAllowed = false;
+            ev.Player.ShowHint("因为SCP-049居心叵测，不听圣骑士指令\n导致无人能够激活核弹...", 3);
+            ev.IsAllowed = false;
         }
 
         public void Register(ELVALIN_Config Config)
@@ -162,7 +162,7 @@ namespace IXLABEX.娱乐
         /// <param name="order">指令</param>
         /// <param name="extend">额外信息</param>
         /// <param name="time">广播带的时间（秒）</param>
-        private void Log(int order, string extend, ushort time)
+        private void Manage(int order, string extend, ushort time)
         {
             try
             {
@@ -228,6 +228,6 @@ namespace IXLABEX.娱乐
 
         public override string Description => "开始一轮花生危机";
 
-        protected override void Start() => 花生危机._花生危机.Running = true;
+        protected override void Start() => 花生危机.Instance.Running = true;
     }
 }
