@@ -265,7 +265,6 @@ namespace IXLABEX
         {
             Player ply = ev.Player;
             ItemType itemType = ev.Pickup.Type;
-            RoleType roleType = ply.Role;
             bool flag = ply.SessionVariables.ContainsKey("RankName_1");
             if (flag)
             {
@@ -281,8 +280,7 @@ namespace IXLABEX
                     {
                         ev.Pickup.Destroy();
                         NetworkServer.Destroy(ev.Pickup.Base.gameObject);
-                        System.Random random = new System.Random();
-                        int num = random.Next(4, 13);
+                        int num = new System.Random().Next(4, this.plugin.CardItem.Length);
                         bool flag5 = num <= 11;
                         if (flag5)
                         {

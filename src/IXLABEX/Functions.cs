@@ -16,10 +16,8 @@ namespace IXLABEX
 	{
 		public static string TeamNameToChinese(Team TeamName)
 		{
-			Team team1 = TeamName;
-			Team team = team1;
 			string result;
-			switch (team)
+			switch (TeamName)
 			{
 				case Team.CDP:
 					result = "DBOY";
@@ -51,10 +49,8 @@ namespace IXLABEX
 
 		public static string ItemNameToChinese(ItemType ItemType)
 		{
-			ItemType item1 = ItemType;
-			ItemType item = item1;
 			string result;
-			switch (item)
+			switch (ItemType)
 			{
 				case ItemType.Adrenaline:
 					result = "肾上腺素";
@@ -200,10 +196,8 @@ namespace IXLABEX
 
 		public static string RoleNameToChinese(RoleType RoleType)
 		{
-			RoleType type1 = RoleType;
-			RoleType type = type1;
 			string result;
-			switch (type)
+			switch (RoleType)
 			{
 				case RoleType.None:
 					result = "无";
@@ -280,9 +274,7 @@ namespace IXLABEX
 
 		public static ItemType ChooseItem()
 		{
-			int index = new Random().Next(0, 45);
-			ItemType item = (ItemType)index;
-			return item;
+			return (ItemType)new Random().Next(0, 45);
 		}
 
 		public static void SetScore(Player sPlayer, int Score = 1)
@@ -374,7 +366,7 @@ namespace IXLABEX
 					bool flag3 = gameObject != ply.GameObject;
 					if (flag3)
 					{
-						connectionToClient.Send<ObjectDestroyMessage>(new ObjectDestroyMessage { netId = networkIdentity.netId }, 0);
+						connectionToClient.Send(new ObjectDestroyMessage { netId = networkIdentity.netId }, 0);
 					}
 					object[] parameters = new object[]
 					{
@@ -383,13 +375,11 @@ namespace IXLABEX
 					};
 					typeof(NetworkServer).InvokeStaticMethod("SendSpawnMessage", parameters);
 				}
-				Log.Info(string.Format("Pname=[{0}] PscallValue=[{1}]  PyValue==[{2}]  PzValue==[{3}]", new object[]
-				{
+				Log.Info(string.Format("Pname=[{0}] PscallValue=[{1}]  PyValue==[{2}]  PzValue==[{3}]",
 					ply.Nickname,
 					ScaleValue,
 					y,
-					z
-				}));
+					z));
 			}
 			catch (Exception e)
 			{

@@ -524,7 +524,7 @@ namespace IXLABEX
             }
             if (doThreadPost == null)
             {
-                doThreadPost = new System.Threading.Thread(new ThreadStart(RunPostThread));
+                doThreadPost = new System.Threading.Thread(RunPostThread);
                 doThreadPost.IsBackground = true;
                 doThreadPost.Start();
             }

@@ -39,14 +39,14 @@ namespace IXLABEX
 
         public void Register()
         {
-            Exiled.Events.Handlers.Server.RoundStarted += new Exiled.Events.Events.CustomEventHandler(this.RoundStarted);
-            Exiled.Events.Handlers.Player.Died += new Exiled.Events.Events.CustomEventHandler<DiedEventArgs>(this.OnPlayerDied);
+            Exiled.Events.Handlers.Server.RoundStarted += this.RoundStarted;
+            Exiled.Events.Handlers.Player.Died += this.OnPlayerDied;
         }
 
         public void UnRegister()
         {
-            Exiled.Events.Handlers.Server.RoundStarted -= new Exiled.Events.Events.CustomEventHandler(this.RoundStarted);
-            Exiled.Events.Handlers.Player.Died -= new Exiled.Events.Events.CustomEventHandler<DiedEventArgs>(this.OnPlayerDied);
+            Exiled.Events.Handlers.Server.RoundStarted -= this.RoundStarted;
+            Exiled.Events.Handlers.Player.Died -= this.OnPlayerDied;
         }
     }
 }

@@ -49,8 +49,8 @@ namespace IXLABEX
             bool flag = this.enable;
             if (flag)
             {
-                Exiled.Events.Handlers.Server.RoundStarted += new Exiled.Events.Events.CustomEventHandler(this.RoundStarted);
-                Exiled.Events.Handlers.Player.Died += new Exiled.Events.Events.CustomEventHandler<DiedEventArgs>(this.OnPlayerDied);
+                Exiled.Events.Handlers.Server.RoundStarted += this.RoundStarted;
+                Exiled.Events.Handlers.Player.Died += this.OnPlayerDied;
             }
         }
 
@@ -59,8 +59,8 @@ namespace IXLABEX
             bool flag = this.enable;
             if (flag)
             {
-                Exiled.Events.Handlers.Server.RoundStarted -= new Exiled.Events.Events.CustomEventHandler(this.RoundStarted);
-                Exiled.Events.Handlers.Player.Died -= new Exiled.Events.Events.CustomEventHandler<DiedEventArgs>(this.OnPlayerDied);
+                Exiled.Events.Handlers.Server.RoundStarted -= this.RoundStarted;
+                Exiled.Events.Handlers.Player.Died -= this.OnPlayerDied;
             }
         }
     }

@@ -49,10 +49,7 @@ namespace IXLABEX
             this.QblTarget = null;
             foreach (CoroutineHandle handle in this.Coroutines)
             {
-                Timing.KillCoroutines(new CoroutineHandle[]
-                {
-                    handle
-                });
+                Timing.KillCoroutines(handle);
             }
             this.Coroutines.Clear();
         }
@@ -63,10 +60,10 @@ namespace IXLABEX
 
         public void RoundStarted()
         {
-            bool flag = Player.List.ToList<Player>().Count > 10;
+            bool flag = Player.List.Count() > 10;
             if (flag)
             {
-                List<Player> list = Player.List.ToList<Player>();
+                List<Player> list = Player.List.ToList();
                 Player player = list[new Random(list.Count + DateTime.Now.Minute + DateTime.Now.Second + DateTime.Now.Millisecond).Next(0, list.Count)];
                 this.QblPlayer = player;
                 this.qblUserId = player.UserId;
@@ -112,8 +109,7 @@ namespace IXLABEX
                 }
                 DamageType type = ev.Handler.Type;
                 bool flag3 = ev.Attacker.Id == this.QblPlayerId && type != DamageType.Decontamination && type != DamageType.Falldown && type != DamageType.Asphyxiation && type != DamageType.Warhead && type != DamageType.PocketDimension && type != DamageType.Poison && type != DamageType.Tesla && type != DamageType.Explosion && type != DamageType.Falldown;
-                bool flag4 = flag3;
-                if (flag4)
+                if (flag3)
                 {
                     ev.Amount = 0f;
                 }

@@ -62,8 +62,7 @@ namespace IXLABEX
             {
                 flag2 = false;
             }
-            bool result = flag2;
-            return result;
+            return flag2;
         }
 
         /// <summary>
@@ -104,9 +103,9 @@ namespace IXLABEX
             bool flag = this.enable;
             if (flag)
             {
-                Exiled.Events.Handlers.Server.WaitingForPlayers += new Exiled.Events.Events.CustomEventHandler(this.Reset);
-                Exiled.Events.Handlers.Server.RoundStarted += new Exiled.Events.Events.CustomEventHandler(this.RoundStarted);
-                Exiled.Events.Handlers.Player.Dying += new Exiled.Events.Events.CustomEventHandler<DyingEventArgs>(this.OnPlayerDied);
+                Exiled.Events.Handlers.Server.WaitingForPlayers += this.Reset;
+                Exiled.Events.Handlers.Server.RoundStarted += this.RoundStarted;
+                Exiled.Events.Handlers.Player.Dying += this.OnPlayerDied;
             }
         }
 
@@ -115,9 +114,9 @@ namespace IXLABEX
             bool flag = this.enable;
             if (flag)
             {
-                Exiled.Events.Handlers.Server.WaitingForPlayers -= new Exiled.Events.Events.CustomEventHandler(this.Reset);
-                Exiled.Events.Handlers.Server.RoundStarted -= new Exiled.Events.Events.CustomEventHandler(this.RoundStarted);
-                Exiled.Events.Handlers.Player.Dying -= new Exiled.Events.Events.CustomEventHandler<DyingEventArgs>(this.OnPlayerDied);
+                Exiled.Events.Handlers.Server.WaitingForPlayers -= this.Reset;
+                Exiled.Events.Handlers.Server.RoundStarted -= this.RoundStarted;
+                Exiled.Events.Handlers.Player.Dying -= this.OnPlayerDied;
             }
         }
 
@@ -127,22 +126,21 @@ namespace IXLABEX
         /// <returns></returns>
         private void CreateGuard()
         {
-            bool flag = this.enable && Player.List.ToList<Player>().Count >= this.limit;
+            bool flag = this.enable && Player.List.Count() >= this.limit;
             if (flag)
             {
-                bool flag2 = Exiled.API.Features.Player.List != null && Exiled.API.Features.Player.List.ToList<Player>().Count > 0;
+                bool flag2 = Exiled.API.Features.Player.List != null && Exiled.API.Features.Player.List.Count() > 0;
                 if (flag2)
                 {
-                    IEnumerable<Player> list = Exiled.API.Features.Player.List.ToList<Player>();
-                    bool flag3 = list != null && list.Count<Player>() > 0;
+                    IEnumerable<Player> list = Exiled.API.Features.Player.List.ToList();
+                    bool flag3 = list != null && list.Count() > 0;
                     if (flag3)
                     {
-                        List<Player> list2 = list.ToList<Player>();
+                        List<Player> list2 = list.ToList();
                         bool flag4 = list2 != null && list2.Count > 0;
                         if (flag4)
                         {
-                            List<Player> list3 = list2.ToList<Player>();
-                            Player player = list3[new Random(list2.Count + DateTime.Now.Minute + DateTime.Now.Second + DateTime.Now.Millisecond).Next(0, list2.Count)];
+                            Player player = list2[new Random(list2.Count + DateTime.Now.Minute + DateTime.Now.Second + DateTime.Now.Millisecond).Next(0, list2.Count)];
                             bool flag5 = player.Role.Team > Team.SCP;
                             if (flag5)
                             {

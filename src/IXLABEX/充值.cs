@@ -53,18 +53,16 @@ namespace IXLABEX
                 }
                 else
                 {
-                    UserRecord userRecord2 = UserRecord.UserRecordList.Find((UserRecord userRecord) => userRecord.UserID == player.UserId);
-                    bool flag2 = userRecord2 != null;
+                    UserRecord userRecord = UserRecord.UserRecordList.Find((UserRecord r) => r.UserID == player.UserId);
+                    bool flag2 = userRecord != null;
                     if (flag2)
                     {
-                        response = string.Format("昵称:{0}\n等级为:{1}\n积分为:{2}\n经验为:{3}\n称号为:{4}\n", new object[]
-                        {
+                        response = string.Format("昵称:{0}\n等级为:{1}\n积分为:{2}\n经验为:{3}\n称号为:{4}\n",
                         player.Nickname,
-                        userRecord2.Level,
-                        userRecord2.JF,
-                        userRecord2.Experience,
-                        userRecord2.RankName
-                        });
+                        userRecord.Level,
+                        userRecord.JF,
+                        userRecord.Experience,
+                        userRecord.RankName);
                         result = true;
                     }
                     else

@@ -65,7 +65,7 @@ namespace IXLABEX
                     else
                     {
                         燕双鹰.Instance.CreateScp2Eagle(player);
-                        response = string.Format("燕双鹰变身完成！", new object[0]);
+                        response = "燕双鹰变身完成！";
                         result = true;
                     }
                 }

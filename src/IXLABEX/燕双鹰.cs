@@ -41,7 +41,7 @@ namespace IXLABEX
 						if (flag4)
 						{
 							elvalin_Count++;
-							Player player = RandomElement.RandomItem<Player>(ev.Players);
+							Player player = RandomElement.RandomItem(ev.Players);
 							CreateScp2Eagle(player);
 						}
 					}
@@ -61,15 +61,12 @@ namespace IXLABEX
 					player.SetRole(RoleType.NtfCaptain, Exiled.API.Enums.SpawnReason.ForceClass, false);
 				}
 				燕双鹰回合开始 = true;
-				string 燕双鹰提示语 = ("<color=#2959FF>\n欢迎加入本服最强战斗双鹰燕双鹰</color>\n\n<color=#2959FF>血量白银\n速度超必杀\n伤害5000%  生存350%\n特殊行动：5000%成功\n失误75%</color>\n有任务可以先痛跑掌握方向\n杀伤注意魔王大魔王\n消灭一切挡道的,颈枕上");
+				string 燕双鹰提示语 = "<color=#2959FF>\n欢迎加入本服最强战斗双鹰燕双鹰</color>\n\n<color=#2959FF>血量白银\n速度超必杀\n伤害5000%  生存350%\n特殊行动：5000%成功\n失误75%</color>\n有任务可以先痛跑掌握方向\n杀伤注意魔王大魔王\n消灭一切挡道的,颈枕上";
 				SCP_Role.DelRoleByPlayer(player.UserId);
 				SCP_Role.AddRole(player.UserId, SCP_Role.RoleName.燕双鹰, 燕双鹰提示语, true);
 				Common.SendHintSCP(SCP_Role.RoleName.燕双鹰.ToString(), player, "·<color=#2959FF>你</color>是<color=#2959FF>燕双鹰</color>·", 6);
 				player.RankName = SCP_Role.RoleName.燕双鹰.ToString();
 				player.RankColor = "#2959FF";
-				Timing.CallDelayed(1f, delegate ()
-				{
-				});
 				player.ClearBroadcasts();
 				player.Broadcast(10, 燕双鹰提示语, Broadcast.BroadcastFlags.Normal, false);
 				Cassie.Message("Chaos insurgency Has been respawned", false, false, false);
@@ -193,13 +190,11 @@ namespace IXLABEX
 				if (flag2)
 				{
 					bool flag3 = ev.Player.CurrentItem.Type == ItemType.GunCOM18;
-					bool flag4 = flag3;
-					if (flag4)
+					if (flag3)
 					{
 						ev.IsAllowed = false;
 						bool flag5 = GetFirearm(ev.Player.CurrentItem).Ammo != GetFirearm(ev.Player.CurrentItem).MaxAmmo;
-						bool flag6 = flag5;
-						if (flag6)
+						if (flag5)
 						{
 							ev.Player.Connection.Send(new InventorySystem.Items.Firearms.BasicMessages.RequestMessage(ev.Firearm.Serial, InventorySystem.Items.Firearms.BasicMessages.RequestType.Reload), 0);
 							GetFirearm(ev.Player.CurrentItem).Ammo = GetFirearm(ev.Player.CurrentItem).MaxAmmo;
@@ -256,13 +251,13 @@ namespace IXLABEX
 			bool flag = this.启用燕双鹰;
 			if (flag)
 			{
-				Exiled.Events.Handlers.Server.WaitingForPlayers += new Exiled.Events.Events.CustomEventHandler(this.ResetScp2Eagle);
-				Exiled.Events.Handlers.Server.RespawningTeam += new Exiled.Events.Events.CustomEventHandler<RespawningTeamEventArgs>(this.OnRespawningTeam);
-				Exiled.Events.Handlers.Player.Hurting += new Exiled.Events.Events.CustomEventHandler<HurtingEventArgs>(this.Player_Hurting);
-				Exiled.Events.Handlers.Player.Died += new Exiled.Events.Events.CustomEventHandler<DiedEventArgs>(this.Player_Died);
-				Exiled.Events.Handlers.Player.PickingUpItem += new Exiled.Events.Events.CustomEventHandler<PickingUpItemEventArgs>(this.OnPickingUpItem);
-				Exiled.Events.Handlers.Player.ReloadingWeapon += new Exiled.Events.Events.CustomEventHandler<ReloadingWeaponEventArgs>(this.OnReloadingWeapon);
-				Exiled.Events.Handlers.Player.ChangingItem += new Exiled.Events.Events.CustomEventHandler<ChangingItemEventArgs>(this.OnChangingItem);
+				Exiled.Events.Handlers.Server.WaitingForPlayers += this.ResetScp2Eagle;
+				Exiled.Events.Handlers.Server.RespawningTeam += this.OnRespawningTeam;
+				Exiled.Events.Handlers.Player.Hurting += this.Player_Hurting;
+				Exiled.Events.Handlers.Player.Died += this.Player_Died;
+				Exiled.Events.Handlers.Player.PickingUpItem += this.OnPickingUpItem;
+				Exiled.Events.Handlers.Player.ReloadingWeapon += this.OnReloadingWeapon;
+				Exiled.Events.Handlers.Player.ChangingItem += this.OnChangingItem;
 			}
 		}
 
@@ -271,13 +266,13 @@ namespace IXLABEX
 			bool flag = this.启用燕双鹰;
 			if (flag)
 			{
-				Exiled.Events.Handlers.Server.WaitingForPlayers -= new Exiled.Events.Events.CustomEventHandler(this.ResetScp2Eagle);
-				Exiled.Events.Handlers.Server.RespawningTeam -= new Exiled.Events.Events.CustomEventHandler<RespawningTeamEventArgs>(this.OnRespawningTeam);
-				Exiled.Events.Handlers.Player.Hurting -= new Exiled.Events.Events.CustomEventHandler<HurtingEventArgs>(this.Player_Hurting);
-				Exiled.Events.Handlers.Player.Died -= new Exiled.Events.Events.CustomEventHandler<DiedEventArgs>(this.Player_Died);
-				Exiled.Events.Handlers.Player.PickingUpItem -= new Exiled.Events.Events.CustomEventHandler<PickingUpItemEventArgs>(this.OnPickingUpItem);
-				Exiled.Events.Handlers.Player.ReloadingWeapon -= new Exiled.Events.Events.CustomEventHandler<ReloadingWeaponEventArgs>(this.OnReloadingWeapon);
-				Exiled.Events.Handlers.Player.ChangingItem -= new Exiled.Events.Events.CustomEventHandler<ChangingItemEventArgs>(this.OnChangingItem);
+				Exiled.Events.Handlers.Server.WaitingForPlayers -= this.ResetScp2Eagle;
+				Exiled.Events.Handlers.Server.RespawningTeam -= this.OnRespawningTeam;
+				Exiled.Events.Handlers.Player.Hurting -= this.Player_Hurting;
+				Exiled.Events.Handlers.Player.Died -= this.Player_Died;
+				Exiled.Events.Handlers.Player.PickingUpItem -= this.OnPickingUpItem;
+				Exiled.Events.Handlers.Player.ReloadingWeapon -= this.OnReloadingWeapon;
+				Exiled.Events.Handlers.Player.ChangingItem -= this.OnChangingItem;
 			}
 		}
 	}

@@ -59,14 +59,12 @@ namespace IXLABEX
 					bool flag3 = userRecord != null;
 					if (flag3)
 					{
-						response = string.Format("输出玩家信息成功,昵称: <{0}> 等级: <{1}> 积分: <{2}> 经验: <{3}> 称号: <{4}> ", new object[]
-						{
+						response = string.Format("输出玩家信息成功,昵称: <{0}> 等级: <{1}> 积分: <{2}> 经验: <{3}> 称号: <{4}> ",
 							player.Nickname,
 							userRecord.Level,
 							userRecord.JF,
 							userRecord.Experience,
-							userRecord.RankName
-						});
+							userRecord.RankName);
 						result = true;
 					}
 					else

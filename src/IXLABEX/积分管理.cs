@@ -14,8 +14,8 @@ namespace IXLABEX
 			bool flag = this.UseJF;
 			if (flag)
 			{
-				Exiled.Events.Handlers.Player.Verified += new Exiled.Events.Events.CustomEventHandler<VerifiedEventArgs>(this.PlayerVerified);
-				Exiled.Events.Handlers.Player.Dying += new Exiled.Events.Events.CustomEventHandler<DyingEventArgs>(this.Dying);
+				Exiled.Events.Handlers.Player.Verified += this.PlayerVerified;
+				Exiled.Events.Handlers.Player.Dying += this.Dying;
 			}
 		}
 
@@ -24,8 +24,8 @@ namespace IXLABEX
 			bool flag = this.UseJF;
 			if (flag)
 			{
-				Exiled.Events.Handlers.Player.Verified -= new Exiled.Events.Events.CustomEventHandler<VerifiedEventArgs>(this.PlayerVerified);
-				Exiled.Events.Handlers.Player.Dying -= new Exiled.Events.Events.CustomEventHandler<DyingEventArgs>(this.Dying);
+				Exiled.Events.Handlers.Player.Verified -= this.PlayerVerified;
+				Exiled.Events.Handlers.Player.Dying -= this.Dying;
 			}
 		}
 

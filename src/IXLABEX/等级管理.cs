@@ -60,8 +60,8 @@ namespace IXLABEX
 			bool flag = this.UseLevel;
 			if (flag)
 			{
-				Exiled.Events.Handlers.Player.Verified += new Exiled.Events.Events.CustomEventHandler<VerifiedEventArgs>(this.PlayerVerified);
-				Exiled.Events.Handlers.Player.Died += new Exiled.Events.Events.CustomEventHandler<DiedEventArgs>(this.PlayerDie);
+				Exiled.Events.Handlers.Player.Verified += this.PlayerVerified;
+				Exiled.Events.Handlers.Player.Died += this.PlayerDie;
 			}
 		}
 
@@ -70,8 +70,8 @@ namespace IXLABEX
 			bool flag = this.UseLevel;
 			if (flag)
 			{
-				Exiled.Events.Handlers.Player.Verified -= new Exiled.Events.Events.CustomEventHandler<VerifiedEventArgs>(this.PlayerVerified);
-				Exiled.Events.Handlers.Player.Died -= new Exiled.Events.Events.CustomEventHandler<DiedEventArgs>(this.PlayerDie);
+				Exiled.Events.Handlers.Player.Verified -= this.PlayerVerified;
+				Exiled.Events.Handlers.Player.Died -= this.PlayerDie;
 			}
 		}
 	}

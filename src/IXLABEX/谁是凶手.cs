@@ -90,7 +90,7 @@ namespace IXLABEX
             if (!Running || Player.List.Count() < 5) return;
             Round.IsLocked = true;
             Server.FriendlyFire = true;
-            Map.Broadcast(3, $"[谁是凶手] : 正在随机角色请等待.");
+            Map.Broadcast(3, "[谁是凶手] : 正在随机角色请等待.");
             保护者.Clear();
             无间道.Clear();
             守卫.Clear();
@@ -105,7 +105,7 @@ namespace IXLABEX
             Running = false;
             Server.FriendlyFire = isFriendlyFire;
             if (ev != null)
-                Map.Broadcast(3, $"[谁是凶手] : Classd阵营胜利.");
+                Map.Broadcast(3, "[谁是凶手] : Classd阵营胜利.");
             foreach (Player p in Player.List)
                 if (p.SessionVariables.ContainsKey("谁是凶手"))
                     p.SessionVariables.Remove("谁是凶手");
@@ -224,7 +224,7 @@ namespace IXLABEX
             if (!Running)
                 return;
             Number++;
-            ev.Player.Broadcast(5, $"[谁是凶手] : Scp173阵营胜利");
+            ev.Player.Broadcast(5, "[谁是凶手] : Scp173阵营胜利");
             if (ev.Player.Role.Team == Team.CHI)
                 ev.Player.DisplayNickname = $"SCP : {Number}";
             else if (ev.Player.Role.Team == Team.MTF)
@@ -247,13 +247,13 @@ namespace IXLABEX
                         p.AddItem(ItemType.GunAK);
                         守卫.Add(p);
                         XH++;
-                        p.DisplayNickname = $"无间道{XH.ToString()}";
+                        p.DisplayNickname = $"无间道{XH}";
                         break;
                     case Team.MTF:
                         p.Broadcast(5, "<color=BLUE>你的阵营为保护者 杀死所有守卫.</color>");
                         p.SessionVariables.Add("谁是凶手", "保护者");
                         保护者.Add(p);
-                        p.DisplayNickname = $"保护者{保护者.Count.ToString()}";
+                        p.DisplayNickname = $"保护者{保护者.Count}";
                         break;
                     case Team.RSC:
                         p.Broadcast(5, "<color=#ff0000>你的阵营为scp 杀死全部守卫.</color>");
@@ -261,14 +261,14 @@ namespace IXLABEX
                         p.SetRole(RoleType.ClassD);
                         无间道.Add(p);
                         XH++;
-                        p.DisplayNickname = $"无间道{XH.ToString()}";
+                        p.DisplayNickname = $"无间道{XH}";
                         break;
                     case Team.CDP:
                         p.Broadcast(5, "<color=#ff0000>你的阵营为scp 杀死全部守卫.</color>");
                         p.SessionVariables.Add("谁是凶手", "无间道");
                         无间道.Add(p);
                         XH++;
-                        p.DisplayNickname = $"无间道{XH.ToString()}";
+                        p.DisplayNickname = $"无间道{XH}";
                         break;
                 }
             }      

@@ -45,7 +45,7 @@ namespace IXLABEX
                 if (caller.SessionVariables.ContainsKey("MiGong.造反"))
                     caller.SessionVariables.Remove("MiGong.造反");
                 caller.SessionVariables.Add("MiGong.造反", null);
-                Functions.Broadcast($"[叛变] : {Functions.RoleNameToChinese((RoleType)caller.Role)} {caller.Nickname} 已经变成邪恶scp...\n造成伤害提示.", 3, false);
+                Functions.Broadcast($"[叛变] : {Functions.RoleNameToChinese(caller.Role)} {caller.Nickname} 已经变成邪恶scp...\n造成伤害提示.", 3, false);
                 response = "你已叛变...";
                 return true;
             }
@@ -138,7 +138,7 @@ namespace IXLABEX
                 response = "未开启功能";
                 return false;
             }
-            response = $"缺少参数: color (玩家ID) (color颜色)";
+            response = "缺少参数: color (玩家ID) (color颜色)";
             if (UserRecord.ELVALINPlugin.CheckAdmin(player.UserId, ref response))
             {
                 if (arguments.Count >= 2 && int.TryParse(arguments.Array[1], out int playerID))
@@ -154,14 +154,14 @@ namespace IXLABEX
                         {
                             player2.RankColor = RankColor.ToLower();
                             UserRecord.SetColor(player2.UserId, RankColor.ToLower());
-                            response = $"文字颜色修改成功";
+                            response = "文字颜色修改成功";
                             return true;
                         }
 
                     }
 
                 }
-                response = $"玩家ID错误";
+                response = "玩家ID错误";
                 return false;
             }
             return false;
@@ -204,10 +204,7 @@ namespace IXLABEX
                 乔碧萝.Instance.hasQblTarget = true;
                 foreach (CoroutineHandle handle in 乔碧萝.Instance.Coroutines)
                 {
-                    Timing.KillCoroutines(new CoroutineHandle[]
-                    {
-                handle
-                    });
+                    Timing.KillCoroutines(handle);
                 }
                 乔碧萝.Instance.Coroutines.Clear();
                 乔碧萝.Instance.Coroutines.Add(Timing.RunCoroutine(乔碧萝.Instance.RideQbl(), Segment.Update));
