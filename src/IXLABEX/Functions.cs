@@ -327,7 +327,7 @@ namespace IXLABEX
 			sPlayer.RankColor = Color;
 		}
 
-		public static IEnumerator<float> PlayDelayItem(Player xPlayer, ItemType ID)
+		public static IEnumerator<float> DelayRemoveItem(Player xPlayer, ItemType ID)
 		{
 			Timing.CallDelayed(2f, delegate ()
 			{

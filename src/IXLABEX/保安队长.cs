@@ -69,7 +69,7 @@ namespace IXLABEX
         /// 触发死亡事件
         /// </summary>
         /// <param name="b"></param>
-        private void OnPlayerDied(DyingEventArgs ev)
+        private void OnPlayerDying(DyingEventArgs ev)
         {
             bool flag = this.enable && SCP_Role.IsRole(ev.Target.UserId, SCP_Role.RoleName.保安队长);
             if (flag)
@@ -105,7 +105,7 @@ namespace IXLABEX
             {
                 Exiled.Events.Handlers.Server.WaitingForPlayers += this.Reset;
                 Exiled.Events.Handlers.Server.RoundStarted += this.RoundStarted;
-                Exiled.Events.Handlers.Player.Dying += this.OnPlayerDied;
+                Exiled.Events.Handlers.Player.Dying += this.OnPlayerDying;
             }
         }
 
@@ -116,7 +116,7 @@ namespace IXLABEX
             {
                 Exiled.Events.Handlers.Server.WaitingForPlayers -= this.Reset;
                 Exiled.Events.Handlers.Server.RoundStarted -= this.RoundStarted;
-                Exiled.Events.Handlers.Player.Dying -= this.OnPlayerDied;
+                Exiled.Events.Handlers.Player.Dying -= this.OnPlayerDying;
             }
         }
 

@@ -253,7 +253,7 @@ namespace IXLABEX.Tests
 
             player.AddItem(ItemType.Coin);
             player.AddItem(ItemType.Radio);
-            Timing.RunCoroutine(Functions.PlayDelayItem(player, ItemType.Coin));
+            Timing.RunCoroutine(Functions.DelayRemoveItem(player, ItemType.Coin));
             Assert.True(TestHost.WaitFor(() => player.Items.Count == 1, 4));
             Assert.Equal(ItemType.Radio, player.Items[0].Type);
 
