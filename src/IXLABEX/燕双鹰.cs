@@ -2,7 +2,6 @@ using Exiled.API.Extensions;
 using Exiled.API.Features;
 using Exiled.API.Features.Items;
 using Exiled.Events.EventArgs;
-using MEC;
 using System;
 using System.Linq;
 
